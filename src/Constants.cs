@@ -1,5 +1,4 @@
 using NationalInstruments.Controls;
-using NationalInstruments.Controls.Numerics;
 using NationalInstruments.InstrumentFramework.Controls;
 using NationalInstruments.InstrumentFramework.Converters;
 using NationalInstruments.InstrumentFramework.Vps.Resources;

@@ -3,7 +3,7 @@ namespace NationalInstruments.InstrumentFramework.Vps
     /// <summary>
     /// An interface to represent data items in the fetch dialog.
     /// </summary>
-    public interface IDataItem
+    public interface IDataItem : DataCapture.IDataItem
     {
         /// <summary>Gets the value for header column.</summary>
         /// <value>The fetch dialog header value.</value>

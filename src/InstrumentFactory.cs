@@ -1,4 +1,3 @@
-using NationalInstruments.InstrumentFramework.ATest.Abstractions;
 using NationalInstruments.InstrumentFramework.Controls;
 using NationalInstruments.InstrumentFramework.Plugins;
 using NationalInstruments.InstrumentFramework.Vps.Internal;

@@ -1,4 +1,3 @@
-using NationalInstruments.InstrumentFramework.ATest.Abstractions;
 
 namespace NationalInstruments.InstrumentFramework.Vps
 {

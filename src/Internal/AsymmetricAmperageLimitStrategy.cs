@@ -56,7 +56,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
 
         public void Query(IDriverOperations driverOperations, BatchedAttributeSetter batchedAttributeSetter)
         {
-            string source = ((BaseChannel)_sourceAndSampleChannel).Source.CurrentValue;
+            string source = _sourceAndSampleChannel.Source.CurrentValue;
             // Both values are read right away, but they are only applied later through the batched
             // setter action.
             driverOperations.QueryAmperageLimitLow(source, out var amperageLimitLow);
@@ -75,7 +75,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
 
         public void Configure(IDriverOperations driverOperations)
         {
-            string source = ((BaseChannel)_sourceAndSampleChannel).Source.CurrentValue;
+            string source = _sourceAndSampleChannel.Source.CurrentValue;
             // Low is written before high; each limit is written separately for the same source.
             driverOperations.ConfigureAmperageLimitLow(source, _sourceAndSampleChannel.AmperageLimitLow.CurrentValue);
             driverOperations.ConfigureAmperageLimitHigh(source, _sourceAndSampleChannel.AmperageLimitHigh.CurrentValue);
@@ -83,12 +83,11 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
 
         public void UpdateSetpoint(ISourceCapabilities sourceCapabilities)
         {
-            // The ranges keep their capability order, unsorted; autorange selects from this same
-            // list.
-            List<Range> supportedRanges = _sourceAndSampleChannel.GetSupportedRanges(sourceCapabilities.AmperageLimitRanges.Cast<Range>(), sorted: false).ToList();
+            // Pulsing-only ranges are left out; autorange selects from this same list.
+            List<Range> supportedRanges = _sourceAndSampleChannel.GetSupportedRanges(sourceCapabilities.AmperageLimitRanges.Cast<Range>(), false).ToList();
             // The range is duplicated because its RangeType is changed below and must not alter
             // the shared range object.
-            Range range = (Range)RangeFactory.DuplicateRange(_sourceAndSampleChannel.AmperageLimitAutorange.CurrentValue ? ((BaseVpsSmuChannel)_sourceAndSampleChannel).CreateAutorange(supportedRanges) : ((BaseVpsSmuChannel)_sourceAndSampleChannel).GetSelectedRangeForAttribute(supportedRanges, _sourceAndSampleChannel.AmperageLimitRange));
+            Range range = (Range)RangeFactory.DuplicateRange(_sourceAndSampleChannel.AmperageLimitAutorange.CurrentValue ? _sourceAndSampleChannel.CreateAutorange(supportedRanges) : _sourceAndSampleChannel.GetSelectedRangeForAttribute(supportedRanges, _sourceAndSampleChannel.AmperageLimitRange));
             // The high limit uses the positive half of the range and the low limit the negative
             // half; the same range object is retargeted between the two calls.
             range.RangeType = RangeType.UnipolarPositive;

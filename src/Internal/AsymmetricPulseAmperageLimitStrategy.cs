@@ -88,7 +88,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
                 // not the old one.
                 _pulseVoltageStrategy.PulseAmperageLimitRange.CurrentValue      = pulseAmperageLimitRange;
 
-                UpdateSetpoint(_sourceAndSampleChannel.DeviceCapabilities.CapabilitiesForSource(_sourceAndSampleChannel.SourceIdInfo));
+                UpdateSetpoint((ISourceCapabilities)_sourceAndSampleChannel.DeviceCapabilities.CapabilitiesForSource(_sourceAndSampleChannel.SourceIdInfo));
 
                 _pulseVoltageStrategy.PulseBiasAmperageLimitLow.CurrentValue    = pulseBiasAmperageLimitLow;
                 _pulseVoltageStrategy.PulseBiasAmperageLimitHigh.CurrentValue   = pulseBiasAmperageLimitHigh;

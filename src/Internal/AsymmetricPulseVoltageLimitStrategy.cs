@@ -80,7 +80,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
                 // limits are checked against the range the device reported.
                 _pulseCurrentStrategy.PulseVoltageLimitRange.CurrentValue   = pulseVoltageLimitRange;
 
-                UpdateSetpoint(_sourceAndSampleChannel.DeviceCapabilities.CapabilitiesForSource(_sourceAndSampleChannel.SourceIdInfo));
+                UpdateSetpoint((ISourceCapabilities)_sourceAndSampleChannel.DeviceCapabilities.CapabilitiesForSource(_sourceAndSampleChannel.SourceIdInfo));
 
                 _pulseCurrentStrategy.PulseBiasVoltageLimitLow.CurrentValue     = pulseBiasVoltageLimitLow;
                 _pulseCurrentStrategy.PulseBiasVoltageLimitHigh.CurrentValue    = pulseBiasVoltageLimitHigh;

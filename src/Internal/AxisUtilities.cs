@@ -4,7 +4,7 @@ using NationalInstruments.Controls;
 using NationalInstruments.InstrumentFramework.Axis;
 using NationalInstruments.InstrumentFramework.Converters;
 using NationalInstruments.InstrumentFramework.Vps.Resources;
-using static NationalInstruments.InstrumentFramework.Vps.Internal.Constants;
+using static NationalInstruments.InstrumentFramework.Vps.Constants;
 
 namespace NationalInstruments.InstrumentFramework.Vps.Internal
 {
@@ -98,9 +98,9 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             string label = Strings.TimeAxisLabel;
             List<MetricPrefix> supportedMetricPrefixes = new List<MetricPrefix>
             {
-                MetricPrefix.Second,
-                MetricPrefix.Millisecond,
-                MetricPrefix.Microsecond
+                MetricPrefix.None,
+                MetricPrefix.Milli,
+                MetricPrefix.Micro
             };
             
             // Built with no units first, then switched to time units below with a no-op converter

@@ -1,4 +1,3 @@
-using NationalInstruments.Controls.WPF;
 using System.Collections.Generic;
 using System.Linq.Expressions;
 
@@ -35,7 +34,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
                 // the instrument applies it to hardware and validates and persists it when the
                 // session is committed.
                 var captureTimeUpdateAction = new UpdateAction(
-                    () => _waveformSettings.CaptureTimeMode.CurrentValue = value ? CaptureTimeMode.Auto : CaptureTimeMode.UserSpecified,
+                    () => _waveformSettings.CaptureTimeMode.CurrentValue = value ? CaptureTimeMode.Auto : CaptureTimeMode.Manual,
                     UpdateBehavior.ValidatePersistValueWhenSessionIsCommitted);
                 _instrumentViewModel.Instrument.UpdateHardwareWithAction(captureTimeUpdateAction);
             }

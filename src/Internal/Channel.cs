@@ -8,7 +8,6 @@ using NationalInstruments.Semiconductor.Specifications;
 using NationalInstruments.InstrumentFramework;
 using NationalInstruments.InstrumentFramework.Converters;
 using NationalInstruments.InstrumentFramework.Debug;
-using NationalInstruments.Controls.Graphs;
 using NationalInstruments.InstrumentFramework.Document;
 using NationalInstruments.InstrumentFramework.Vps;
 using NationalInstruments.InstrumentFramework.Vps.Resources;
@@ -875,13 +874,13 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             var pulseMinimumRangeMinimum = supportedRangeList.Select(range => range.MinimumOverRange).MinOrDefault(0);
             var pulseMinimumRangeMaximum = supportedRangeList.Select(range => range.MaximumOverRange).MaxOrDefault(0);
             var unit = supportedRangeList.First().Units;
-            return RangeFactory.CreateRange(minimumRangeMinimum, minimumRangeMaximum, unit, global::NationalInstruments.InstrumentFramework.Resources.Strings.Auto, pulseMinimumRangeMinimum, pulseMinimumRangeMaximum, ganging: MergedChannels.CurrentValue.ToGangingConfiguration(), specificToSourceUnit: true, isAutoRangingFunctionRange: true, rangeType: optimization);
+            return RangeFactory.CreateRange(minimumRangeMinimum, minimumRangeMaximum, unit, global::NationalInstruments.InstrumentFramework.Resources.Strings.Auto, pulseMinimumRangeMinimum, pulseMinimumRangeMaximum, pulsingOnly: false, gangingConfiguration: MergedChannels.CurrentValue.ToGangingConfiguration(), constantOutputModeOnly: false, supportsOutputOverranging: supportedRangeList.Any(range => range.SupportsOutputOverranging), rangeType: optimization, autoRange: true);
         }
 
         /// <summary>
         /// Update the value and range of a setpoint attribute based on a selected range.
         /// </summary>
-        internal void UpdateSetpointBasedOnRange(DoubleCoercibleAttribute setpoint, IRange setpointRange, bool autoRange, IEnumerable<IRange> rangeList)
+        internal void UpdateSetpointBasedOnRange(IDoubleAttribute setpoint, IRange setpointRange, bool autoRange, IEnumerable<IRange> rangeList)
         {
             var range = (Range)setpointRange;
             var coercedSetpointValue = setpoint.CurrentValue;
@@ -889,9 +888,10 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
 
             OperatingModeUtility.GetMinAndMaxForSetPointRange(setpointRange, EnableOverranging.CurrentValue, out var minimum, out var maximum);
 
-            // Only source ranges with a non-zero minimum get the rare-case clamping. For a zero
-            // minimum, or for measurement ranges, the attribute does its own coercion.
-            if (!range.Minimum.Equals(0) && range.RangeType == RangeType.Source)
+            // Only bipolar symmetric ranges with a non-zero minimum get the rare-case clamping of
+            // the dead band around zero. For a zero minimum, or for other ranges, the attribute
+            // does its own coercion.
+            if (!range.Minimum.Equals(0) && range.RangeType == RangeType.BipolarSymmetric)
             {
                 // When range is zero, overranging checks should not be done.
                 UpdateSetpointForRareCases(ref minimum, ref maximum, ref coercedSetpointValue, range);
@@ -902,7 +902,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             else
             {
                 setpoint.UpdateRangeAndValue(setpoint.CurrentValue, minimum, maximum, setpoint.Units);
-                setpoint.UpdateCoercedValue();
+                ((DoubleCoercibleAttribute)setpoint).UpdateCoercedValue();
             }
         }
 
@@ -977,7 +977,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             if (ApertureTimeMode.CurrentValue)
             {
                 var instrumentMemento = (InstrumentMemento)ChannelCollection;
-                if (instrumentMemento.SmuMode.CurrentValue == SmuMode.Dc)
+                if (instrumentMemento.SmuMode.CurrentValue == SmuMode.SourceAndSample)
                 {
                     // The capability range is in seconds, so multiplying by the line frequency
                     // expresses it in cycles. For example, a 1 µs to 1 s range at 60 Hz becomes

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using NationalInstruments.Controls;
-using NationalInstruments.Controls.Numerics;
 using NationalInstruments.Core;
 using NationalInstruments.InstrumentFramework.Vps.Resources;
 using System;

@@ -18,9 +18,9 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             _smuMode = smuMode;
             // Casts to the concrete instrument view models fail at construction if a different
             // IInstrumentViewModel implementation is passed in.
-            GlobalChannelsStatusViewModel = new GlobalChannelsStatusViewModel((Vps.InstrumentViewModel)instrumentViewModel);
+            GlobalChannelsStatusViewModel = new GlobalChannelsStatusViewModel((InstrumentViewModel)instrumentViewModel);
             ChannelsViewOptionsViewModel = new ChannelsViewOptionsViewModel(instrumentViewModel, channelsViewOptions);
-            HardwareSynchronizationViewModel = new HardwareSynchronizationViewModel((Vps.InstrumentViewModel)instrumentViewModel);
+            HardwareSynchronizationViewModel = new HardwareSynchronizationViewModel((InstrumentViewModel)instrumentViewModel);
             PinSelectionHeaderViewModel = new PinSelectionHeaderViewModel((BaseInstrumentPanelsInstrumentViewModel)(InstrumentViewModel)instrumentViewModel);
             // Registration happens last so the action list sees the already assigned mode
             // attribute and child view models.

@@ -25,6 +25,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             ShowPowerCalculation = channelsViewOptions.ShowPowerCalculation.CreateBooleanViewModelAttribute(instrumentViewModel.Instrument);
             RegisterAttributeActionLists(instrumentViewModel);
             _instrumentViewModel.Instrument.AddChannelCollectionObserver(this);
+            _instrumentViewModel.AddFinalizeObserver(this);
         }
 
         #region Properties

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using NationalInstruments.Controls;
-using NationalInstruments.Controls.Data;
 using NationalInstruments.InstrumentFramework.Axis;
 using NationalInstruments.InstrumentFramework.Charting;
 using NationalInstruments.InstrumentFramework.Controls;

@@ -30,7 +30,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             // For example, with the default minimums of 300 for graphs and 75 for statistics, the
             // height is 375 plus the splitter height, before any container adjustment.
             return GraphsDisplayContainerViewModelAttributes.GetMinimumHeight(300d)
-                   + Constants.InstrumentPanels.DisplayContainerSplitterHeight
+                   + NationalInstruments.InstrumentFramework.Constants.InstrumentPanels.DisplayContainerSplitterHeight
                    + StatisticsDisplayContainerViewModelAttributes.GetMinimumHeight(75d);
         }
 

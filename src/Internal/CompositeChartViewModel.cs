@@ -3,7 +3,6 @@ using System.Linq;
 using NationalInstruments.InstrumentFramework.Axis;
 using NationalInstruments.InstrumentFramework.Charting;
 using NationalInstruments.InstrumentFramework.Resources;
-using NationalInstruments.InstrumentFramework.Vps.Internal.Attributes;
 
 namespace NationalInstruments.InstrumentFramework.Vps.Internal
 {
@@ -193,7 +192,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             AddDummyChartIfNeeded();
 
             // An inactive channel keeps no plots.
-            if (channel.OperatingMode.CurrentValue == MeasurementOperatingMode.Inactive)
+            if (channel.OperatingMode.CurrentValue == OperatingMode.Idle)
             {
                 return;
             }

@@ -1,10 +1,8 @@
 using Newtonsoft.Json.Linq;
-using NationalInstruments.InstrumentFramework.Vps.Internal.Serialization;
 using NationalInstruments.InstrumentFramework.Vps.Resources;
 using System.Collections.Generic;
 using System.Linq;
 using NationalInstruments.InstrumentFramework.Vps.Internal;
-using NationalInstruments.InstrumentFramework.Vps.Internal.Serialization.Lcr;
 
 namespace NationalInstruments.InstrumentFramework.Vps.Internal
 {

@@ -10,7 +10,6 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
     /// <summary>
     /// Operating mode strategy used when the SMU's operating mode is set to constant current.
     /// </summary>
-    [OperatingMode(OperatingMode.ConstantCurrent)]
     internal sealed class DcCurrentStrategy : ISmuOperatingModeStrategy
     {
         private readonly SourceAndSampleChannel _sourceAndSampleChannel;
@@ -283,7 +282,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
                     // Updating supported ranges for AmperageLevelRange attribute acc. to current channel-merging configuration
                     var modifiedRanges =
                         _sourceAndSampleChannel.GetSupportedRanges(
-                            _sourceAndSampleChannel.SourceCapabilities.AmperageLevelRanges, true);
+                            _sourceAndSampleChannel.SourceCapabilities.AmperageLevelRanges, false);
 
                     _sourceAndSampleChannel.AmperageLevelRange.UpdateSupportedEnumValueInformationPairs(
                         EnumAttribute<double>.ConvertEnumStringPairsToInformationPairs(

@@ -8,7 +8,6 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
     /// <summary>
     /// View model strategy used when the SMU's operating mode is set to direct current.
     /// </summary>
-    [OperatingModeViewModelStrategy(OperatingMode.ConstantCurrent)]
     internal sealed class DcCurrentViewModelStrategy : SmuOperatingModeViewModelStrategy
     {
         private readonly DcCurrentStrategy _constantCurrentModelStrategy;

@@ -380,7 +380,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
 
             if (!export)
             {
-                var sourceCapabilities = _sourceAndSampleChannel.DeviceCapabilities.CapabilitiesForSource(_sourceAndSampleChannel.SourceIdInfo);
+                var sourceCapabilities = (ISourceCapabilities)_sourceAndSampleChannel.DeviceCapabilities.CapabilitiesForSource(_sourceAndSampleChannel.SourceIdInfo);
                 UpdateSetPointsBasedOnRange(sourceCapabilities);
             }
 

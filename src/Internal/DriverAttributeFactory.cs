@@ -1,14 +1,8 @@
 using Newtonsoft.Json;
-using NationalInstruments.Controls.Graphs;
 using NationalInstruments.InstrumentFramework.Converters;
 using NationalInstruments.InstrumentFramework.Controls;
-using NationalInstruments.InstrumentFramework.Plugin;
-using NationalInstruments.InstrumentFramework.Plugin.Bundles;
 using NationalInstruments.InstrumentFramework.Resources;
-using NationalInstruments.InstrumentFramework.SemanticModel.Types.Helper;
-using NationalInstruments.InstrumentFramework.Vps.Interface;
 using NationalInstruments.InstrumentFramework.Vps.Resources;
-using NationalInstruments.PlatformFramework;
 using System;
 using System.Collections.Generic;
 using System.Dynamic;

@@ -81,7 +81,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
                         .Where(ch => ch.SweepChannelType.CurrentValue == SweepChannelType.Inner && ch.InCompliance.CurrentValue);
                 case SmuMode.TwoChannelSweep:
                     return memento.Channels.OfType<SweepChannel>()
-                        .Where(ch => ch.SweepChannelType.CurrentValue != SweepChannelType.Spot && ch.InCompliance.CurrentValue);
+                        .Where(ch => ch.SweepChannelType.CurrentValue != SweepChannelType.None && ch.InCompliance.CurrentValue);
                 default:
                     return Enumerable.Empty<Channel>();
             }

@@ -60,7 +60,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             {
                 SmuMode smuMode = _instrumentViewModel.InstrumentMemento.SmuMode.CurrentValue;
                 // The button shows only in these two modes; any other SmuMode hides it.
-                return smuMode == SmuMode.NotAConfiguredSmu || smuMode == SmuMode.WaveformAcquisition;
+                return smuMode == SmuMode.SourceAndSample || smuMode == SmuMode.WaveformAcquisition;
             }
         }
 

@@ -1,4 +1,3 @@
-using NationalInstruments.InstrumentFramework.Vps.Internal.LcrMeasurement;
 
 namespace NationalInstruments.InstrumentFramework.Vps.Internal
 {

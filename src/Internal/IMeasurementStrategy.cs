@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using NationalInstruments.InstrumentFramework;
 using NationalInstruments.InstrumentFramework.Vps.Internal;
-using NationalInstruments.InstrumentFramework.Vps.Internal.SmuMeasurement;
-using NationalInstruments.InstrumentFramework.Vps.Internal.SmuMeasurement.Strategies.SinglePoint;
 
 namespace NationalInstruments.InstrumentFramework.Vps.Internal
 {

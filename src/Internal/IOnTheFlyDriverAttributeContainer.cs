@@ -9,6 +9,8 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
     /// </summary>
     public interface IOnTheFlyDriverAttributeContainer
     {
+        IChannel OwningChannel { get; }
+
         void ConfigureDriverAttributes(IDriverOperations driverOperations, IInstrumentMemento instrumentMemento);
         /// <summary>
         /// Counterpart of ConfigureDriverAttributes, reading the same attributes back into the

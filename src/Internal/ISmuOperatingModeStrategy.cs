@@ -1,4 +1,3 @@
-using NationalInstruments.InstrumentFramework.Vps.Internal.Sequence;
 
 namespace NationalInstruments.InstrumentFramework.Vps.Internal
 {

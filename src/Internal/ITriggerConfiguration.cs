@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using NationalInstruments.InstrumentFramework.Vps.Internal.Sequence;
 
 namespace NationalInstruments.InstrumentFramework.Vps.Internal
 {

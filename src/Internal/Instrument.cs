@@ -39,7 +39,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             // sources; with no preferred devices, all manager sources are used; otherwise the list
             // starts empty.
             IList<string> validSources;
-            if (FeatureToggles.IsForceDemoModeEnabled)
+            if (NationalInstruments.FeatureToggles.IFConvertersFeatureToggles.IsForceDemoModeEnabled)
             {
                 validSources = GetDefaultDevice(parameters.DeviceManager).DeviceCapabilities.Sources.ToList();
             }
@@ -163,15 +163,15 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
         public void LogChartingMeasurements(VpsCeipLogger.MeasurementsSnapshotSource source)
         {
             SmuMode smuMode = Memento.SmuMode.CurrentValue;
-            // Measurements are logged only when the SMU mode is NotAConfiguredSmu.
-            if (smuMode == SmuMode.NotAConfiguredSmu)
+            // Measurements are logged only when the SMU mode is SourceAndSample.
+            if (smuMode == SmuMode.SourceAndSample)
             {
                 VpsCeipLogger.LogChartingMeasurements(source, Memento.Channels.OfType<SourceAndSampleChannel>());
             }
         }
 
         /// <inheritdoc />
-        public override void CollectDataForDataCapture(IList<IDataItem> dataItems)
+        public override void CollectDataForDataCapture(IList<DataCapture.IDataItem> dataItems)
         {
             // Independent monitor mode skips instrument configuration data; channel data is always
             // collected.

@@ -11,7 +11,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
     {
         private readonly IDriverOperations _driverOperations;
         private readonly IInstrumentErrorStrategy _debugInstrumentErrorStrategy;
-        public InstrumentErrorStrategy(IExceptionTranslator driverExceptionTranslator, Vps.Internal.IDriverOperations driverOperations, IExceptionTranslator instrumentExceptionTranslator)
+        public InstrumentErrorStrategy(IExceptionTranslator driverExceptionTranslator, Vps.IDriverOperations driverOperations, IExceptionTranslator instrumentExceptionTranslator)
         {
             _driverOperations = driverOperations;
             _debugInstrumentErrorStrategy = new DebugInstrumentErrorStrategy(driverExceptionTranslator, driverOperations, instrumentExceptionTranslator);

@@ -8,7 +8,6 @@ using NationalInstruments.InstrumentFramework.Axis;
 using NationalInstruments.InstrumentFramework.Converters;
 using NationalInstruments.InstrumentFramework.Debug;
 using NationalInstruments.InstrumentFramework.Semiconductor;
-using NationalInstruments.InstrumentFramework.Vps.Panel;
 using NationalInstruments.InstrumentFramework.Vps.Resources;
 
 namespace NationalInstruments.InstrumentFramework.Vps.Internal

@@ -7,8 +7,6 @@ using NationalInstruments.InstrumentFramework.Controls;
 using NationalInstruments.InstrumentFramework.Controls.Menu;
 using NationalInstruments.InstrumentFramework.Plugins;
 using NationalInstruments.InstrumentFramework.Vps.Resources;
-using NationalInstruments.InstrumentFramework.Vps.Visualization.ChannelSettings;
-using NationalInstruments.InstrumentFramework.Vps.Visualization.Documents;
 using NationalInstruments.Shell;
 
 namespace NationalInstruments.InstrumentFramework.Vps.Internal
@@ -183,7 +181,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             InstrumentMemento.WaveformSettings.WaveformAcquisitionType.CurrentValue = ((IInstrumentPanelsInstrumentViewModel)this).PanelPresentation ==
                 NationalInstruments.InstrumentFramework.Plugins.PanelPresentation.Large
                     ? WaveformAcquisitionType.HardwareTimedMultiPoint
-                    : WaveformAcquisitionType.SoftwareTimedMultiPoint;
+                    : WaveformAcquisitionType.SinglePoint;
         }
 
         /// <inheritdoc/>
@@ -271,10 +269,10 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
 
                 if (!InstrumentMemento.ChannelsViewOptions.ShowIdleChannels.CurrentValue)
                 {
-                    // When idle channels are hidden, channels whose operating mode is Off are
+                    // When idle channels are hidden, channels whose operating mode is Idle are
                     // dropped.
                     qualifyingChannels =
-                        qualifyingChannels.Where(x => x.OperatingMode.CurrentValue != OperatingMode.Off);
+                        qualifyingChannels.Where(x => x.OperatingMode.CurrentValue != OperatingMode.Idle);
                 }
 
                 return qualifyingChannels;

@@ -775,14 +775,14 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
                 new HelpSource("Vps.LcrCompensation.CableType"),
                 new Dictionary<CableLength, IEnumValueInformation>
                 {
-                    { CableLength.ZeroMeter, new EnumValueInformation { Enabled = true, ValueAsString = Resources.Strings.CableTypeZeroMeters } },
+                    { CableLength.ZeroMeters, new EnumValueInformation { Enabled = true, ValueAsString = Resources.Strings.CableTypeZeroMeters } },
                     { CableLength.NIStandardOneMeter, new EnumValueInformation { Enabled = true, ValueAsString = Resources.Strings.CableTypeNIOneMeter } },
                     { CableLength.NIStandardTwoMeter, new EnumValueInformation { Enabled = true, ValueAsString = Resources.Strings.CableTypeNITwoMeters } },
                     { CableLength.NIStandardFourMeter, new EnumValueInformation { Enabled = true, ValueAsString = Resources.Strings.CableTypeNIFourMeters } },
-                    { CableLength.NITriaxialOneMeter, new EnumValueInformation { Enabled = true, ValueAsString = Resources.Strings.CableTypeNITriaxialOneMeter } },
-                    { CableLength.NITriaxialTwoMeter, new EnumValueInformation { Enabled = true, ValueAsString = Resources.Strings.CableTypeNITriaxialTwoMeter } },
-                    { CableLength.NITriaxialFourMeter, new EnumValueInformation { Enabled = true, ValueAsString = Resources.Strings.CableTypeNITriaxialFourMeter } },
-                    { CableLength.Custom, new EnumValueInformation { Enabled = false, ValueAsString = Resources.Strings.CableTypeCustom } }
+                    { CableLength.NIStandardTriaxialOneMeter, new EnumValueInformation { Enabled = true, ValueAsString = Resources.Strings.CableTypeNITriaxialOneMeter } },
+                    { CableLength.NIStandardTriaxialTwoMeter, new EnumValueInformation { Enabled = true, ValueAsString = Resources.Strings.CableTypeNITriaxialTwoMeter } },
+                    { CableLength.NIStandardTriaxialFourMeter, new EnumValueInformation { Enabled = true, ValueAsString = Resources.Strings.CableTypeNITriaxialFourMeter } },
+                    { CableLength.CustomOnboardStorage, new EnumValueInformation { Enabled = false, ValueAsString = Resources.Strings.CableTypeCustom } }
                 },
                 initialLength);
         }

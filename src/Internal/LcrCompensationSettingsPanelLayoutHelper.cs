@@ -6,7 +6,6 @@ using System.Windows.Input;
 using NationalInstruments.Controls;
 using NationalInstruments.Controls.Shell;
 using NationalInstruments.InstrumentFramework.Controls;
-using NationalInstruments.InstrumentFramework.Document.Design;
 using NationalInstruments.InstrumentFramework.Vps.Resources;
 using NationalInstruments.Shell;
 

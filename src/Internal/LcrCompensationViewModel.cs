@@ -2,7 +2,6 @@ using NationalInstruments.Controls;
 using NationalInstruments.Core.IO;
 using NationalInstruments.InstrumentFramework;
 using NationalInstruments.InstrumentFramework.Controls;
-using NationalInstruments.InstrumentFramework.Document.Design;
 using NationalInstruments.InstrumentFramework.Resources;
 using NationalInstruments.InstrumentFramework.Vps.Resources;
 using System;

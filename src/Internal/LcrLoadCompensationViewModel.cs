@@ -1,4 +1,3 @@
-using NationalInstruments.InstrumentFramework.Vps.Controls.Internal;
 using NationalInstruments.InstrumentFramework.Vps.Internal;
 using System.Collections.Generic;
 using System.Windows;

@@ -1,4 +1,3 @@
-using NationalInstruments.InstrumentFramework.Plugin.MeasurementRecord;
 
 namespace NationalInstruments.InstrumentFramework.Vps.Internal
 {

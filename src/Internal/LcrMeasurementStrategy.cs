@@ -1,11 +1,8 @@
 using NationalInstruments.Controls;
 using NationalInstruments.InstrumentFramework.Vps.Internal;
-using NationalInstruments.InstrumentFramework.Vps.Controls;
 using System.Collections.Generic;
 using System.Linq;
-using NationalInstruments.Controls.Data;
 using Newtonsoft.Json.Linq;
-using NationalInstruments.InstrumentFramework.Vps.Controls.Internal;
 using NationalInstruments.InstrumentFramework.Vps.Resources;
 
 namespace NationalInstruments.InstrumentFramework.Vps.Internal

@@ -4,7 +4,6 @@ using System.Linq;
 using Newtonsoft.Json.Linq;
 using NationalInstruments.Core;
 using IFramework = NationalInstruments.InstrumentFramework;
-using NationalInstruments.InstrumentFramework.Vps.Exceptions;
 using NationalInstruments.InstrumentFramework.Vps.Resources;
 using VpsStrings = NationalInstruments.InstrumentFramework.Vps.Resources.Strings;
 using NationalInstruments.SourceModel;
@@ -323,20 +322,27 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             items.Add(AttributeDisplayInformationFactory.CreateChannelAttributeDisplayInformation(configuration.LcrConfiguration.LcrStimulusFunction.CurrentValueAsString,
                 VpsStrings.LcrStimulusFunction, source));
 
-            // The bias shown in the export follows the stimulus function, not the DC bias source.
-            // A voltage stimulus lists the voltage bias level even when current bias or no bias is
-            // selected. Any other function value adds neither a level nor a bias row.
+            // The level row follows the stimulus function and the bias row the DC bias source, as
+            // in Configure; with the bias source Off no bias row is added.
             switch (configuration.LcrConfiguration.LcrStimulusFunction.CurrentValue)
             {
                 case LcrStimulusFunction.Voltage:
                     items.Add(AttributeDisplayInformationFactory.CreateChannelAttributeDisplayInformation(configuration.LcrConfiguration.LcrVoltageLevel.FormattedValueWithUnits,
                         VpsStrings.Level, source));
-                    items.Add(AttributeDisplayInformationFactory.CreateChannelAttributeDisplayInformation(configuration.LcrConfiguration.LcrVoltageBiasLevel.FormattedValueWithUnits,
-                        VpsStrings.Bias, source));
                     break;
                 case LcrStimulusFunction.Current:
                     items.Add(AttributeDisplayInformationFactory.CreateChannelAttributeDisplayInformation(configuration.LcrConfiguration.LcrAmperageLevel.FormattedValueWithUnits,
                         VpsStrings.Level, source));
+                    break;
+            }
+
+            switch (configuration.LcrConfiguration.LcrDcBiasSource.CurrentValue)
+            {
+                case LcrDcBiasSource.Voltage:
+                    items.Add(AttributeDisplayInformationFactory.CreateChannelAttributeDisplayInformation(configuration.LcrConfiguration.LcrVoltageBiasLevel.FormattedValueWithUnits,
+                        VpsStrings.Bias, source));
+                    break;
+                case LcrDcBiasSource.Current:
                     items.Add(AttributeDisplayInformationFactory.CreateChannelAttributeDisplayInformation(configuration.LcrConfiguration.LcrAmperageBiasLevel.FormattedValueWithUnits,
                         VpsStrings.Bias, source));
                     break;

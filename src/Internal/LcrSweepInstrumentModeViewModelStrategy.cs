@@ -1,9 +1,5 @@
 using System.Collections.Generic;
 using NationalInstruments.InstrumentFramework.Controls;
-using NationalInstruments.InstrumentFramework.Plugin;
-using NationalInstruments.InstrumentFramework.Vps.Common.Plugin;
-using NationalInstruments.InstrumentFramework.Vps.SweepChannel;
-using NationalInstruments.InstrumentFramework.Vps.SweepChannel.Plugin;
 using Strings = NationalInstruments.InstrumentFramework.Vps.Resources.Strings;
 
 namespace NationalInstruments.InstrumentFramework.Vps.Internal;

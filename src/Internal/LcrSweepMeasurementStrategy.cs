@@ -3,7 +3,6 @@ using System.Linq;
 using System.Windows;
 using Newtonsoft.Json.Linq;
 using NationalInstruments.InstrumentFramework.Vps.Internal;
-using NationalInstruments.InstrumentFramework.Vps.SweepChannel;
 
 namespace NationalInstruments.InstrumentFramework.Vps.Internal;
 

@@ -3,18 +3,10 @@ using System.ComponentModel.Composition;
 using System.Linq;
 using System.Windows;
 using Microsoft.Win32;
-using NationalInstruments.Common;
-using NationalInstruments.Common.UI;
 using NationalInstruments.Controls;
-using NationalInstruments.Controls.Graphs;
 using NationalInstruments.Core;
-using NationalInstruments.Document;
-using NationalInstruments.DocumentModel;
 using NationalInstruments.InstrumentFramework.Controls;
-using NationalInstruments.PlatformFramework;
 using NationalInstruments.Shell;
-using NationalInstruments.Shell.Controls;
-using NationalInstruments.Utilities;
 
 #pragma warning disable CS1591 // Missing XML comment for publicly visible type or member (these are the method that are required to override in shipped code)
 #pragma warning disable NIINT001 // mistakenly tagging this as a real DescriptionAttribute
@@ -90,10 +82,10 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             }
 
             // The bias source decides the row layout because AddOutputRowToSettingsPanel adds a
-            // bias field only when the source is not Auto. The Auto row keeps the default layout,
+            // bias field only when the source is not Off. The Off row keeps the default layout,
             // and every other source uses the LCR output layout, which has room for the extra
             // field. If you change which sources add a bias field, keep this test in step with it.
-            if (_sourceAndSampleChannel.LcrConfiguration.LcrDcBiasSource.CurrentValue == LcrDcBiasSource.Auto)
+            if (_sourceAndSampleChannel.LcrConfiguration.LcrDcBiasSource.CurrentValue == LcrDcBiasSource.Off)
             {
                 using (builder.AddRow())
                 {
@@ -192,6 +184,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             _lcrCompensationButtonsViewModel.UnregisterAttributeNotificationLists();
             _lcrCompensationSettingsPanelLayoutHelper.UnregisterAttributeActionLists();
             _measurementsConfigurationViewModel.UnregisterAttributeNotificationLists();
+            _nonScrollableMeasurementsConfigurationViewModel.UnregisterAttributeNotificationLists();
         }
 
         public void AddTierTwoHostInformationDictionary(IDictionary<string, InstrumentPanelsTierTwoHostInformation> tierTwoInformationDictionary)
@@ -272,13 +265,13 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
 
         private void AddBiasLevelAttributeToSettingsPanel(IViewModelAttributeBuilder builder)
         {
-            // With an Auto bias source no bias field is added at all, so the row holds one item
+            // With an Off bias source no bias field is added at all, so the row holds one item
             // fewer than with a fixed source.
-            bool isAuto = _sourceAndSampleChannel.LcrConfiguration.LcrDcBiasSource.CurrentValue == LcrDcBiasSource.Auto;
+            bool isAuto = _sourceAndSampleChannel.LcrConfiguration.LcrDcBiasSource.CurrentValue == LcrDcBiasSource.Off;
             if (!isAuto)
             {
                 // The local is named isVoltage, but it is true when the bias source is Current,
-                // and then the amperage bias level is shown. Any other non-Auto source shows the
+                // and then the amperage bias level is shown. Any other non-Off source shows the
                 // voltage bias level.
                 bool isVoltage = _sourceAndSampleChannel.LcrConfiguration.LcrDcBiasSource.CurrentValue == LcrDcBiasSource.Current;
                 var biasAttribute = (isVoltage ? _sourceAndSampleChannel.LcrConfiguration.LcrAmperageBiasLevel : _sourceAndSampleChannel.LcrConfiguration.LcrVoltageBiasLevel).CreateDoubleViewModelAttribute(

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
-using NationalInstruments.Common;
 using NationalInstruments.Controls;
 using NationalInstruments.InstrumentFramework.Converters;
 using NationalInstruments.InstrumentFramework.Plugins;
@@ -385,9 +384,9 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
                 .ToList();
 
             //Vertical lines indicating sequence end behaviors
-            if (AmperageSequenceEndBehavior.CurrentValue == SequenceEndBehavior.MaintainOutput)
+            if (AmperageSequenceEndBehavior.CurrentValue == SequenceEndBehavior.HoldLastSetpoint)
             {
-                // MaintainOutput appends a short step at the last level so the preview draws the
+                // HoldLastSetpoint appends a short step at the last level so the preview draws the
                 // held end state. With an empty current list, samples[samples.Count - 1] would
                 // throw, so this relies on the list having at least one entry.
                 samples.Add(new WaveformPreviewSample(samples[samples.Count - 1].Level, 0.001));
@@ -581,7 +580,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             var sourceCapabilities = (ISourceCapabilities)deviceCapabilities.CapabilitiesForSource(_sourceAndSampleChannel.SourceIdInfo);
 
             var supportedRanges = _sourceAndSampleChannel.GetSupportedRanges(
-                sourceCapabilities.AmperageLevelRanges, false).ToList();
+                sourceCapabilities.AmperageLevelRanges, false).ToList<IRange>();
 
             var desiredRange = OperatingModeUtility.GetDesiredRangeForList(
                 supportedRanges, AmperageList, _sourceAndSampleChannel.EnableOverranging.CurrentValue);

@@ -96,7 +96,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             {
                 // Measurement autorange is turned off before the sequence is configured, and only
                 // on devices that support it.
-                driverOperations.ConfigureSmuMeasurementAutorange(sourceName, enabled: false);
+                driverOperations.ConfigureSmuMeasurementAutorange(sourceName, false);
             }
             // Durations must be brought in line with the source delay before the sequence is sent,
             // because DurationList.CurrentValue is passed to ConfigureAdvancedVoltageSequence
@@ -230,9 +230,9 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             // Zip pairs voltages with durations and stops at the shorter of the two arrays. Any
             // extra entries do not appear in the preview.
             var previewSamples = VoltageList.GetCurrentValueOfArray().Zip(DurationList.GetCurrentValueOfArray(), (a, b) => new WaveformPreviewSample(a, b)).ToList();
-            if (VoltageSequenceEndBehavior.CurrentValue == SequenceEndBehavior.HoldValue)
+            if (VoltageSequenceEndBehavior.CurrentValue == SequenceEndBehavior.HoldLastSetpoint)
             {
-                // HoldValue adds a 1 ms tail at the last step's level, so the preview shows the
+                // HoldLastSetpoint adds a 1 ms tail at the last step's level, so the preview shows the
                 // level being held after the sequence.
                 previewSamples.Add(new WaveformPreviewSample(previewSamples[previewSamples.Count - 1].Level, 0.001));
             }
@@ -304,7 +304,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
                 ListVoltageRange.UpdateReadWriteAccess();
                 // Only ranges supported with X1 ganging on the voltage path are considered when
                 // finding the selected range.
-                var rangesForRelay = Channel.GetSupportedRanges(((ISourceCapabilities)_sourceAndSampleChannel.DeviceCapabilities.CapabilitiesForSource(_sourceAndSampleChannel.SourceIdInfo)).VoltageLevelRanges.Cast<Range>(), targetCurrent: false, gangingAlsoInLowCurrentPath: GangingConfiguration.X1).ToList();
+                var rangesForRelay = Channel.GetSupportedRanges(((ISourceCapabilities)_sourceAndSampleChannel.DeviceCapabilities.CapabilitiesForSource(_sourceAndSampleChannel.SourceIdInfo)).VoltageLevelRanges.Cast<Range>(), includePulsingRanges: false, gangingConfiguration: GangingConfiguration.X1).ToList();
                 OperatingModeUtility.GetMinAndMaxForSetPointRange(_sourceAndSampleChannel.GetSelectedRangeForAttribute(rangesForRelay, ListVoltageRange), _sourceAndSampleChannel.EnableOverranging.CurrentValue, out var min, out var max);
                 var prevDefaultVoltageRange = VoltageList.Maximum;
                 VoltageList.UpdateRangeAndValue(VoltageList.CurrentValue, min, max, VoltageList.Units);
@@ -319,7 +319,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             ActiveComplianceLimitSymmetryStrategy.Configure(driverOperations);
             // Level autorange is turned off so the driver uses the fixed range written on the next
             // line for the whole sequence.
-            driverOperations.ConfigureVoltageLevelAutorange(sourceName, autoRange: false);
+            driverOperations.ConfigureVoltageLevelAutorange(sourceName, false);
             driverOperations.ConfigureVoltageLevelRange(sourceName, ListVoltageRange.CurrentValue);
             driverOperations.ConfigureSourceMode(sourceName, SourceMode.Sequence);
             driverOperations.ConfigureOperatingMode(sourceName, OperatingMode.ListVoltage);

@@ -1,10 +1,10 @@
 using System.Collections;
 using System.Collections.Generic;
 using NationalInstruments.InstrumentFramework.Axis;
+using NationalInstruments.InstrumentFramework.Controls;
 using NationalInstruments.InstrumentFramework.Converters;
 using NationalInstruments.InstrumentFramework.Vps.Internal;
 using NationalInstruments.InstrumentFramework.Vps.Resources;
-using NationalInstruments.Shell.ConfigurationLanguage;
 
 namespace NationalInstruments.InstrumentFramework.Vps.Internal
 {
@@ -203,7 +203,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             _listModeControlViewModel ??= new ListControlViewModel(
                 instrumentViewModel,
                 10000,
-                minimumStepCount: 1,
+                minListStepSize: 1,
                 isVPSModel: true,
                 InstrumentFramework.Resources.Strings.Step,
                 InstrumentFramework.Resources.Strings.StepCount,

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using NationalInstruments.InstrumentFramework.Axis;
 using NationalInstruments.InstrumentFramework.Vps;
-using NationalInstruments.Shell.ConfigurationLanguage;
 
 namespace NationalInstruments.InstrumentFramework.Vps.Internal
 {

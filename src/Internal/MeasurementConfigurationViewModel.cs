@@ -3,7 +3,6 @@ using NationalInstruments.InstrumentFramework.Axis;
 using NationalInstruments.InstrumentFramework.Converters;
 using NationalInstruments.InstrumentFramework.Vps.Internal;
 using NationalInstruments.InstrumentFramework.Vps.Resources;
-using NationalInstruments.Shell.ConfigurationLanguage;
 
 namespace NationalInstruments.InstrumentFramework.Vps.Internal
 {

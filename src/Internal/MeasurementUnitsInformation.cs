@@ -59,7 +59,20 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
         /// Maps each unit to the metric prefixes that may be entered for it; the constructor relies
         /// on every unit it receives being present here.
         /// </summary>
-        private static readonly IReadOnlyDictionary<Units, IEnumerable<MetricPrefix>> _metricPrefixesForUnit;
+        private static readonly IReadOnlyDictionary<Units, IEnumerable<MetricPrefix>> _metricPrefixesForUnit = new Dictionary<Units, IEnumerable<MetricPrefix>>
+        {
+            { Units.None, new[] { MetricPrefix.None } },
+            { Units.CustomUnit, new[] { MetricPrefix.None } },
+            { Units.Volt, new[] { MetricPrefix.Nano, MetricPrefix.Micro, MetricPrefix.Milli, MetricPrefix.None } },
+            { Units.VoltRms, new[] { MetricPrefix.Nano, MetricPrefix.Micro, MetricPrefix.Milli, MetricPrefix.None } },
+            { Units.Ampere, new[] { MetricPrefix.Pico, MetricPrefix.Nano, MetricPrefix.Micro, MetricPrefix.Milli, MetricPrefix.None } },
+            { Units.AmpereRms, new[] { MetricPrefix.Pico, MetricPrefix.Nano, MetricPrefix.Micro, MetricPrefix.Milli, MetricPrefix.None } },
+            { Units.Ohm, new[] { MetricPrefix.None, MetricPrefix.Milli, MetricPrefix.Kilo, MetricPrefix.Mega, MetricPrefix.Giga } },
+            { Units.Siemens, new[] { MetricPrefix.Nano, MetricPrefix.Micro, MetricPrefix.Milli, MetricPrefix.None } },
+            { Units.Henry, new[] { MetricPrefix.Nano, MetricPrefix.Micro, MetricPrefix.Milli, MetricPrefix.None, MetricPrefix.Kilo } },
+            { Units.Farad, new[] { MetricPrefix.Pico, MetricPrefix.Nano, MetricPrefix.Micro, MetricPrefix.Milli, MetricPrefix.None, MetricPrefix.Kilo } },
+            { Units.Degree, new[] { MetricPrefix.None } },
+        };
 
         #endregion
     }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using NationalInstruments;
-using NationalInstruments.Converters;
 using NationalInstruments.Core.IO;
 using NationalInstruments.InstrumentFramework;
 using NationalInstruments.InstrumentFramework.Converters;

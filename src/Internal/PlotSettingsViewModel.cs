@@ -48,10 +48,10 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
         public IList<PlotVisibilityItem> AmperagePlotVisibilityItemsSource =>
             CombinedPlotVisibilityItemsSource.Where(source => source.PlotVisibilityGroupID == AmperagePlotGroupID).ToList();
 
-        public IEnumerable<PlotViewModel> VoltagePlotViewModels =>
+        public IEnumerable<IPlotViewModel> VoltagePlotViewModels =>
             VoltagePlotVisibilityItemsSource.Select(o => o.PlotViewModel);
 
-        public IEnumerable<PlotViewModel> AmperagePlotViewModels =>
+        public IEnumerable<IPlotViewModel> AmperagePlotViewModels =>
             AmperagePlotVisibilityItemsSource.Select(o => o.PlotViewModel);
 
 
@@ -127,6 +127,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
                 instrumentViewModel,
                 groupId,
                 groupLabel,
+                () => channel.Alias.CurrentValue,
                 plotType);
         }
     }

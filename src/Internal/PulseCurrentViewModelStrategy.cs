@@ -1,7 +1,6 @@
 using System.Windows;
 using NationalInstruments.Controls;
 using NationalInstruments.InstrumentFramework.Controls;
-using NationalInstruments.InstrumentFramework.Vps.Operations;
 using NationalInstruments.InstrumentFramework.Vps.Resources;
 using NationalInstruments.Shell;
 

@@ -1,8 +1,6 @@
 using Newtonsoft.Json.Linq;
-using NationalInstruments.Controls.Formatters;
 using System.Collections.Generic;
 using System.Linq;
-using NationalInstruments.InstrumentFramework.Controls.Graphs;
 
 namespace NationalInstruments.InstrumentFramework.Vps.Internal
 {

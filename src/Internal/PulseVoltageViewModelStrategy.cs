@@ -1,6 +1,5 @@
 using System.Windows;
 using NationalInstruments.Controls;
-using NationalInstruments.InstrumentFramework.Controls.GridLayout;
 using NationalInstruments.InstrumentFramework.Vps.Resources;
 using NationalInstruments.Shell;
 

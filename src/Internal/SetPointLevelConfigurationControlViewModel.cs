@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Linq.Expressions;
-using NationalInstruments.Editors;
 using NationalInstruments.InstrumentFramework.Converters;
 using NationalInstruments.InstrumentFramework.Vps.Resources;
-using NationalInstruments.ViewModel;
 
 namespace NationalInstruments.InstrumentFramework.Vps.Internal
 {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq.Expressions;
+using NationalInstruments.InstrumentFramework.Converters;
 
 namespace NationalInstruments.InstrumentFramework.Vps.Internal
 {

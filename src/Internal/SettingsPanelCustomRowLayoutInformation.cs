@@ -3,7 +3,6 @@ using System.Windows;
 using NationalInstruments.InstrumentFramework.Controls;
 using NationalInstruments.InstrumentFramework.Vps.Resources;
 using NationalInstruments.SourceModel;
-using NationalInstruments.Utilities.Interop;
 
 namespace NationalInstruments.InstrumentFramework.Vps.Internal
 {

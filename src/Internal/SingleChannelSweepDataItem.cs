@@ -1,11 +1,6 @@
 using System.Reflection.Metadata;
 using System.Text;
-using NationalInstruments.Common;
-using NationalInstruments.DataStreams.Data;
-using NationalInstruments.ExtensibilityFramework;
 using NationalInstruments.InstrumentFramework.Vps.Resources;
-using NationalInstruments.Multiplexing.Internal;
-using NationalInstruments.TestExtensions.TestData.Internal;
 
 namespace NationalInstruments.InstrumentFramework.Vps.Internal
 {

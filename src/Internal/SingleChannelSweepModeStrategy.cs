@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using NationalInstruments.Utilities.Batching;
-using NationalInstruments.Utilities.InstrumentServer;
 
 namespace NationalInstruments.InstrumentFramework.Vps.Internal
 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using NationalInstruments.ViewModel;
 using NationalInstruments.InstrumentFramework.Vps.Resources;
 
 namespace NationalInstruments.InstrumentFramework.Vps.Internal

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using NationalInstruments.Controls.Data;
 using NationalInstruments.InstrumentFramework.Vps.Resources;
 
 namespace NationalInstruments.InstrumentFramework.Vps.Internal
@@ -23,12 +22,12 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             VoltageMeasurementConfiguration = MeasurementConfigurationFactory.CreateSourceAndSampleMeasurementConfiguration(
                 MeasurementType.SmuVoltage,
                 DoubleFormattingMode.Autoscale,
-                includeInNamedMeasurements: true);
+                enabled: true);
 
             AmperageMeasurementConfiguration = MeasurementConfigurationFactory.CreateSourceAndSampleMeasurementConfiguration(
                 MeasurementType.SmuCurrent,
                 DoubleFormattingMode.Autoscale,
-                includeInNamedMeasurements: true);
+                enabled: true);
 
             // The chart buffer size is derived once here. Later resizing goes through
             // UpdateMeasurementSizes, not this value.

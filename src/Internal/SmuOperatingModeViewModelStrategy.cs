@@ -161,7 +161,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
                 // shown rows depends on the mode value at build time, so a mode change needs a
                 // rebuild to take effect.
                 if (SourceAndSampleChannel.ConductionVoltageMode.CurrentValue
-                        == ConductionVoltageMode.NISemiconductorDriverDefaultOn
+                        == ConductionVoltageMode.Automatic
                     || SourceAndSampleChannel.ConductionVoltageMode.CurrentValue
                         == ConductionVoltageMode.Enabled)
                 {

@@ -166,7 +166,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
                 builder,
                 _sweepChannel,
                 _sweepChannel.OperatingMode.CurrentValue,
-                includeOutputRange: false);
+                isWaveformMode: false);
 
             // The source adapt group is added only when the transient response mode is available,
             // so no empty group is shown.

@@ -5,7 +5,6 @@ using Vps=NationalInstruments.InstrumentFramework.Vps ;
 using NationalInstruments.InstrumentFramework.Resources;
 using NationalInstruments.InstrumentFramework.Vps.Resources;
 using NationalInstruments.InstrumentFramework.Internal;
-using NationalInstruments.Controls.Graphs;
 
 namespace NationalInstruments.InstrumentFramework.Vps.Internal
 {

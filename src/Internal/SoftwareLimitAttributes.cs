@@ -7,14 +7,13 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
     /// Holds the enable flag and the user-set low and high output limits for one setpoint, keeps
     /// them inside the selected range, and saves and loads them with the configuration.
     /// </summary>
-    internal sealed class SoftwareLimitAttributes
+    internal abstract class BaseSoftwareLimitAttributes : ISoftwareLimitAttributes
     {
-        public SoftwareLimitAttributes(
-            IDoubleAttribute setPoint,
+        protected BaseSoftwareLimitAttributes(
             double startingMinimum,
             double startingMaximum,
             DoubleValueFormatter valueFormatter,
-            string helpIdentifierSoftwareLimitsEnabled,
+            double intervalFraction,
             string helpIdentifierSoftwareLimitsLow,
             string helpIdentifierSoftwareLimitsHigh)
         {
@@ -22,7 +21,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             SoftwareLimitsEnabled = AttributeFactory.CreateBooleanAttribute(
                 AttributeAccessBehavior.MonitorModeReadOnly,
                 UpdateBehavior.OnGet,
-                new HelpSource(helpIdentifierSoftwareLimitsEnabled),
+                new HelpSource(helpIdentifierSoftwareLimitsLow.Replace("SoftwareLimitLow", "SoftwareLimitsEnabled")),
                 false);
 
             // Low limit starts at the range minimum and high limit at the range maximum, so a
@@ -34,7 +33,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
                 startingMinimum,
                 startingMaximum,
                 startingMinimum,
-                DoubleAttribute.GetPercentageIntervalForValue(startingMinimum),
+                DoubleAttribute.GetPercentageIntervalForValue(startingMinimum, intervalFraction),
                 valueFormatter.Duplicate());
 
             SoftwareLimitHigh = AttributeFactory.CreateDoubleCoercibleAttribute(
@@ -44,7 +43,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
                 startingMinimum,
                 startingMaximum,
                 startingMaximum,
-                DoubleAttribute.GetPercentageIntervalForValue(startingMaximum),
+                DoubleAttribute.GetPercentageIntervalForValue(startingMaximum, intervalFraction),
                 valueFormatter.Duplicate());
         }
 
@@ -71,9 +70,8 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             lexicon.ExchangeConfiguration(container, softwareLimitsEnabledKey, SoftwareLimitsEnabled, export);
         }
 
-        public void UpdateSoftwareLimitsMonitorMode(
+        public virtual void UpdateSoftwareLimitsMonitorMode(
             IInstrumentMemento instrumentMemento,
-            IDriverOperations driverOperations,
             double softwareLimitMinimum,
             double softwareLimitMaximum)
         {
@@ -105,6 +103,32 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
         {
             channel.GetMinAndMaxForSetPointRange(selectedRange, out double minimum, out double maximum);
 
+            GetEffectiveMinAndMaxBasedOnSoftwareLimits(ref minimum, ref maximum);
+            var lower = minimum;
+            var upper = maximum;
+
+            return RangeFactory.CreateRange(
+                lower,
+                upper,
+                selectedRange.Units.Duplicate(),
+                Resources.Strings.Level,
+                lower,
+                upper,
+                false,
+                selectedRange.GangingConfiguration,
+                false,
+                false,
+                RangeType.BipolarAsymmetric);
+        }
+
+        /// <summary>
+        /// Narrows the given setpoint bounds to the software limits. A stored limit that lies wholly
+        /// outside the bounds is moved onto them first.
+        /// </summary>
+        /// <param name="minimum">The lower setpoint bound; raised to the low limit when that is higher.</param>
+        /// <param name="maximum">The upper setpoint bound; lowered to the high limit when that is lower.</param>
+        protected void GetEffectiveMinAndMaxBasedOnSoftwareLimits(ref double minimum, ref double maximum)
+        {
             // Only one limit is moved per call: a low limit above the range maximum is pulled down
             // to it, otherwise a high limit below the range minimum is raised to it. With range 0
             // to 6 and limits 8 and 10, the low limit becomes 6.
@@ -120,24 +144,12 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             // The returned range is the overlap of the limits and the selected range, clipped on
             // each side without changing the stored limit. With range -10 to 10 and limits -20 and
             // 5, the setpoint range is -10 to 5.
-            var lower = EqualityUtility.LesserThanWithTolerance(SoftwareLimitLow.CurrentValue, minimum)
+            minimum = EqualityUtility.LesserThanWithTolerance(SoftwareLimitLow.CurrentValue, minimum)
                 ? minimum
                 : SoftwareLimitLow.CurrentValue;
-            var upper = EqualityUtility.GreaterThanWithTolerance(SoftwareLimitHigh.CurrentValue, maximum)
+            maximum = EqualityUtility.GreaterThanWithTolerance(SoftwareLimitHigh.CurrentValue, maximum)
                 ? maximum
                 : SoftwareLimitHigh.CurrentValue;
-
-            return RangeFactory.CreateRange(
-                lower,
-                upper,
-                selectedRange.Units.Duplicate(),
-                Resources.Strings.Level,
-                lower,
-                upper,
-                false,
-                false,
-                false,
-                RangeType.BipolarAsymmetric);
         }
 
         /// <summary>

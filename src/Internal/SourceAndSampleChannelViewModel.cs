@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using NationalInstruments.Controls;
-using NationalInstruments.InstrumentFramework.Vps.Internal.OperatingModels;
-using NationalInstruments.Windows;
 
 namespace NationalInstruments.InstrumentFramework.Vps.Internal
 {
@@ -93,7 +91,12 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
         }
 
         /// <inheritdoc cref="SourceMeasureChannelViewModelBase.CreateScrollableAttributeListCreatorDelegateForTierTwo()" />
-        protected override ViewModelAttributeListCreatorDelegate CreateScrollableAttributeListCreatorDelegateForTierTwo() => () => ActiveOperatingModeStrategy.CreateScrollableAttributeListCreatorDelegateForTierTwo();
+        protected override ViewModelAttributeListCreatorDelegate CreateScrollableAttributeListCreatorDelegateForTierTwo() => () =>
+        {
+            var builder = new TierTwoViewModelAttributeBuilder(InstrumentViewModel.Instrument);
+            ActiveOperatingModeStrategy.BuildTierTwoSettings(builder, InstrumentViewModel, this);
+            return builder.ViewModelAttributes;
+        };
 
         /// <inheritdoc cref="SourceMeasureChannelViewModelBase.CreateNonScrollableAttributeListCreatorDelegateForTierTwo()" />
         protected override ViewModelAttributeListCreatorDelegate CreateNonScrollableAttributeListCreatorDelegateForTierTwo() => () => ActiveOperatingModeStrategy.CreateNonScrollableAttributeListCreatorDelegateForTierTwo();

@@ -1,4 +1,3 @@
-using NationalInstruments.Vps.Internal.OperatingModels.Measurements;
 using NationalInstruments.Controls;
 using System.Collections.Generic;
 

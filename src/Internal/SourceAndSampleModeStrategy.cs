@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using NationalInstruments.InstrumentFramework.Converters;
 using NationalInstruments.InstrumentFramework.Resources;
-using NationalInstruments.InstrumentFramework.Vps.DataStructures;
 
 namespace NationalInstruments.InstrumentFramework.Vps.Internal
 {

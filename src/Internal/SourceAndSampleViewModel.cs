@@ -1,15 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using NationalInstruments.Common;
-using NationalInstruments.InstrumentFramework.Common;
 using NationalInstruments.InstrumentFramework.Constants;
 using NationalInstruments.InstrumentFramework.Controls;
-using NationalInstruments.InstrumentFramework.Instrument;
-using NationalInstruments.InstrumentFramework.Modularity;
 using NationalInstruments.InstrumentFramework.Resources;
-using NationalInstruments.InstrumentFramework.Vps.Internal.InstrumentControlGroup;
-using NationalInstruments.Shared;
 
 namespace NationalInstruments.InstrumentFramework.Vps.Internal
 {

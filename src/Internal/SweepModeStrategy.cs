@@ -80,9 +80,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
         {
             foreach (var channel in GetChannelsToStop(instrumentMemento))
             {
-                // Every channel is stopped with ListVoltage as the mode, whatever mode the channel
-                // was running in.
-                driverOperations.StopOutput(channel.SourceIdInfo, OperatingMode.ListVoltage);
+                driverOperations.StopOutput(channel.SourceIdInfo, channel.OperatingMode.CurrentValue);
             }
         }
 
@@ -306,7 +304,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             out int fetchBacklog)
         {
             bool isSuccessful;
-            if (channel.LcrConfiguration.LcrImpedanceRangeSource.CurrentValue == LcrImpedanceRangeSource.Cache)
+            if (channel.LcrConfiguration.LcrImpedanceRangeSource.CurrentValue == LcrImpedanceRangeSource.LoadConfiguration)
             {
                 // With a cached sequence the step value is picked by points fetched so far, so
                 // each read configures and measures exactly one step.

@@ -151,9 +151,9 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
         /// </summary>
         public void FinalizeViewModel()
         {
-            // Only the channel-collection observer is detached here. The finalize and
-            // axis-configuration registrations are left unchanged.
+            // The channel-collection and axis-configuration observers are detached here.
             _instrumentViewModel.Instrument.RemoveChannelCollectionObserver(this);
+            _instrumentViewModel.Instrument.RemoveAxisConfigurationObserver(this);
         }
 
         /// <summary>
@@ -623,7 +623,8 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
                 _instrumentViewModel,
                 string.Empty,
                 string.Empty,
-                () => measurementConfiguration.NameWithUnits);
+                () => measurementConfiguration.NameWithUnits,
+                NationalInstruments.InstrumentFramework.Converters.PlotType.XYPlot);
         }
 
         private bool NoSweepConfigurationAttributes()

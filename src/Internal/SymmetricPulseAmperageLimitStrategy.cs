@@ -82,7 +82,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             batchedAttributeSetter.AddAction(() =>
             {
                 _pulseVoltageStrategy.PulseAmperageLimitRange.CurrentValue = pulseAmperageLimitRange;
-                UpdateSetpoint(_sourceAndSampleChannel.DeviceCapabilities.CapabilitiesForSource(_sourceAndSampleChannel.SourceIdInfo));
+                UpdateSetpoint((ISourceCapabilities)_sourceAndSampleChannel.DeviceCapabilities.CapabilitiesForSource(_sourceAndSampleChannel.SourceIdInfo));
                 _pulseVoltageStrategy.PulseAmperageLimit.CurrentValue = pulseAmperageLimit;
                 _pulseVoltageStrategy.PulseBiasAmperageLimit.CurrentValue = pulseBiasAmperageLimit;
 

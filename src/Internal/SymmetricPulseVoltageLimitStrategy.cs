@@ -77,7 +77,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             batchedAttributeSetter.AddAction(() =>
             {
                 _pulseCurrentStrategy.PulseVoltageLimitRange.CurrentValue = pulseVoltageLimitRange;
-                UpdateSetpoint(_sourceAndSampleChannel.DeviceCapabilities.CapabilitiesForSource(_sourceAndSampleChannel.SourceIdInfo));
+                UpdateSetpoint((ISourceCapabilities)_sourceAndSampleChannel.DeviceCapabilities.CapabilitiesForSource(_sourceAndSampleChannel.SourceIdInfo));
                 _pulseCurrentStrategy.PulseVoltageLimit.CurrentValue = pulseVoltageLimit;
                 _pulseCurrentStrategy.PulseBiasVoltageLimit.CurrentValue = pulseBiasVoltageLimit;
 

@@ -140,9 +140,8 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
 
         internal void QueryCustomParameters(Channel channel, IDriverOperations driverOperations, TransientResponseMode transientResponseMode, BatchedAttributeSetter attributeSetter)
         {
-            // An ArbitraryTransientResponse reading is ignored, so the displayed mode keeps its
-            // last value.
-            if (TransientResponseMode.Available && transientResponseMode != Vps.TransientResponseMode.ArbitraryTransientResponse)
+            // A NotSupported reading is ignored, so the displayed mode keeps its last value.
+            if (TransientResponseMode.Available && transientResponseMode != Vps.TransientResponseMode.NotSupported)
             {
                 attributeSetter.AddSetter(transientResponseMode, TransientResponseMode, true);
                 if (_supportsCustomTransientResponse)

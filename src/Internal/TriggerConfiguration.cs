@@ -160,7 +160,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
                     this.StartTriggerSource.CurrentValue = triggerSource;
                 }
             },
-            doNotSuppressHardwareUpdate: true);
+            queueEvents: true);
 
             // If we are in monitor mode, lock down the trigger mode.
             if (memento.MonitorMode.CurrentValue.IsMonitorMode(memento.DebugStatus.CurrentValue))
@@ -171,7 +171,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
                         bool isImmediateStartTrigger = IsImmediateStartTrigger(triggerSource);
                         this.Mode.CurrentValue = isImmediateStartTrigger ? TriggerMode.Auto : TriggerMode.Manual;
                     },
-                    doNotSuppressHardwareUpdate: true);
+                    queueEvents: true);
             }
         }
 
@@ -235,8 +235,8 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
 
             return AttributeFactory.CreateEnumAttribute(
                 AttributeAccessBehavior.MonitorModeReadOnly,
-                NationalInstruments.InstrumentFramework.Vps.Internal.UpdateBehavior.NotifyUpdated,
-                new Internal.HelpSource("Vps.Channel.TriggerConfiguration.Mode"),
+                UpdateBehavior.NotifyUpdated,
+                new HelpSource("Vps.Channel.TriggerConfiguration.Mode"),
                 supportedModes,
                 TriggerMode.Auto);
         }
@@ -249,8 +249,8 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
 
             return AttributeFactory.CreateEnumAttribute(
                 AttributeAccessBehavior.MonitorModeReadOnly,
-                NationalInstruments.InstrumentFramework.Vps.Internal.UpdateBehavior.NotifyUpdated,
-                new Internal.HelpSource("Vps.Channel.TriggerConfiguration.Source"),
+                UpdateBehavior.NotifyUpdated,
+                new HelpSource("Vps.Channel.TriggerConfiguration.Source"),
                 supportedSources,
                 supportedSources.First().Key);
         }
@@ -265,8 +265,8 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
 
             return AttributeFactory.CreateEnumAttribute(
                 AttributeAccessBehavior.MonitorModeReadOnly,
-                NationalInstruments.InstrumentFramework.Vps.Internal.UpdateBehavior.NotifyUpdated,
-                new Internal.HelpSource("Vps.Channel.TriggerConfiguration.Type"),
+                UpdateBehavior.NotifyUpdated,
+                new HelpSource("Vps.Channel.TriggerConfiguration.Type"),
                 supportedTypes,
                 TriggerType.Immediate);
         }

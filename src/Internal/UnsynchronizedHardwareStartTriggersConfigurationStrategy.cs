@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using NationalInstruments.InstrumentFramework.Configuration.NIDCPower;
 
 namespace NationalInstruments.InstrumentFramework.Vps.Internal
 {

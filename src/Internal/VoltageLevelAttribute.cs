@@ -1,6 +1,4 @@
 using NationalInstruments.InstrumentFramework.Vps.Resources;
-using Extensibility = NationalInstruments.Extensibility;
-using static NationalInstruments.InstrumentFramework.TextFormatting.DoubleNumericFormatMapper;
 
 namespace NationalInstruments.InstrumentFramework.Vps.Internal
 {
@@ -58,13 +56,13 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
 		{
 			// Writes the current value to the hardware for this channel's source. No coercion is
 			// applied here, unlike VoltageLimitAttribute.
-			driverOperations.ConfigureVoltageLevel(channelParameters.Source, this.CurrentValue);
+			((IDriverOperations)driverOperations).ConfigureVoltageLevel(channelParameters.Source, this.CurrentValue);
 		}
 
 		public void Query(NationalInstruments.InstrumentFramework.IDriverOperations driverOperations, IChannelParameters channelParameters)
 		{
 			// Reading from the hardware overwrites the current value with the driver's value.
-			driverOperations.QueryVoltageLevel(channelParameters.Source, out var currentValue);
+			((IDriverOperations)driverOperations).QueryVoltageLevel(channelParameters.Source, out var currentValue);
 			this.CurrentValue = currentValue;
 		}
 

@@ -1,7 +1,5 @@
-using NationalInstruments.InstrumentFramework.Enum;
 using System.Collections.Generic;
 using Resources = NationalInstruments.InstrumentFramework.Vps.Resources;
-using Extensibility = NationalInstruments.Extensibility;
 
 namespace NationalInstruments.InstrumentFramework.Vps.Internal
 {
@@ -64,7 +62,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
         public void Query(NationalInstruments.InstrumentFramework.IDriverOperations driverOperations, IChannelParameters channelParameters)
         {
             // Query replaces the current value with the range the driver reports.
-            driverOperations.QueryVoltageLevelRange(channelParameters.Source, out var currentvalue);
+            ((IDriverOperations)driverOperations).QueryVoltageLevelRange(channelParameters.Source, out var currentvalue);
             this.CurrentValue = currentvalue;
         }
 

@@ -1,8 +1,5 @@
 using System;
-using NationalInstruments.InstrumentFramework.Enum;
 using NationalInstruments.InstrumentFramework.Vps.Resources;
-using Extensibility = NationalInstruments.Extensibility;
-using static NationalInstruments.InstrumentFramework.TextFormatting.DoubleNumericFormatMapper;
 
 namespace NationalInstruments.InstrumentFramework.Vps.Internal
 {
@@ -70,14 +67,14 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             // Update VoltageLimit if it falls outside set VoltageLimit range.
             CoerceValue?.Invoke(this);
 
-            driverOperations.ConfigureVoltageLimit(channelParameters.Source, this.CurrentValue);
+            ((IDriverOperations)driverOperations).ConfigureVoltageLimit(channelParameters.Source, this.CurrentValue);
         }
 
         public void Query(NationalInstruments.InstrumentFramework.IDriverOperations driverOperations, IChannelParameters channelParameters)
         {
             // Query does not run CoerceValue, so the value read from the driver is stored exactly
             // as reported.
-            driverOperations.QueryVoltageLimit(channelParameters.Source, out var currentValue);
+            ((IDriverOperations)driverOperations).QueryVoltageLimit(channelParameters.Source, out var currentValue);
             this.CurrentValue = currentValue;
         }
 

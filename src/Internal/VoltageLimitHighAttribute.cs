@@ -1,6 +1,4 @@
 using NationalInstruments.InstrumentFramework.Vps.Resources;
-using Extensibility = NationalInstruments.Extensibility;
-using static NationalInstruments.InstrumentFramework.TextFormatting.DoubleNumericFormatMapper;
 
 namespace NationalInstruments.InstrumentFramework.Vps.Internal
 {
@@ -60,13 +58,13 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
 		/// </summary>
 		public void Configure(NationalInstruments.InstrumentFramework.IDriverOperations driverOperations, IChannelParameters channelParameters = null)
 		{
-			driverOperations.ConfigureVoltageLimitHigh(channelParameters.Source, this.CurrentValue);
+			((IDriverOperations)driverOperations).ConfigureVoltageLimitHigh(channelParameters.Source, this.CurrentValue);
 		}
 
 		public void Query(NationalInstruments.InstrumentFramework.IDriverOperations driverOperations, IChannelParameters channelParameters = null)
 		{
 			// Query replaces the current value with the high limit the driver reports.
-			driverOperations.QueryVoltageLimitHigh(channelParameters.Source, out var currentValue);
+			((IDriverOperations)driverOperations).QueryVoltageLimitHigh(channelParameters.Source, out var currentValue);
 			this.CurrentValue = currentValue;
 		}
 

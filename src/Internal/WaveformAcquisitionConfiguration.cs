@@ -2,11 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
-using NationalInstruments.Common;
 using NationalInstruments.Semiconductor.Specifications;
 using NationalInstruments.InstrumentFramework.Cursors;
-using NationalInstruments.InstrumentFramework.DriverOperations.Support;
-using NationalInstruments.InstrumentFramework.SessionManagement;
 
 #nullable enable
 namespace NationalInstruments.InstrumentFramework.Vps.Internal

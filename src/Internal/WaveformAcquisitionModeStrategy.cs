@@ -201,7 +201,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
                 }
             }
 
-            if (memento.RunMode.CurrentValue == RunMode.Continuously)
+            if (memento.RunMode.CurrentValue == RunMode.Running)
             {
                 // In continuous mode the session is stopped, transient settings are rewritten, and
                 // the session is restarted in the synchronized start order to begin the next
@@ -214,7 +214,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
                         if (driverOperations.IsSessionAvailable(channel.Source.CurrentValue))
                         {
                             // make sure that transient response attributes are updated before waveform data has been written to be used for composite waveform generation
-                            channel.TransientResponseConfiguration.Configure(channel, driverOperations);
+                            channel.TransientResponseConfiguration.Configure(channel, driverOperations, updateInformation: null);
                             channel.TransientResponseConfiguration.QueryCustomParameters(channel, driverOperations,
                                 channel.TransientResponseConfiguration.TransientResponseMode.CurrentValue, updateState);
 
@@ -270,7 +270,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
                 channel.OutputEnabled.CurrentValue = false;
                 if (channel.OperatingMode.CurrentValue.IsListMode())
                 {
-                    channel.ActiveOperatingModeStrategy.UpdateConfiguration(driverOperations);
+                    channel.ActiveOperatingModeStrategy.UpdateConfiguration(driverOperations, updateInformation: null);
                 }
 
                 driverOperations.StopOutput(channel.SourceIdInfo, channel.OperatingMode.CurrentValue);

@@ -7,6 +7,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
     using NationalInstruments.Core;
     using NationalInstruments.InstrumentFramework.Controls;
     using NationalInstruments.InstrumentFramework.Controls.Menu;
+    using ContextMenuService = NationalInstruments.InstrumentFramework.ContextMenuService;
 
     /// <summary>
     /// A view for showing a graph with instrument data.

@@ -2,20 +2,14 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
-using NationalInstruments.AppPlatform;
 using NationalInstruments.Controls;
 using NationalInstruments.Core;
-using NationalInstruments.DataPlot.Plugin;
 using NationalInstruments.InstrumentFramework.Axis;
 using NationalInstruments.InstrumentFramework.Constants;
 using NationalInstruments.InstrumentFramework.Controls;
 using NationalInstruments.InstrumentFramework.Controls.Menu;
 using NationalInstruments.InstrumentFramework.Cursors;
 using NationalInstruments.InstrumentFramework.Resources;
-using NationalInstruments.InstrumentFramework.Vps.Internal.AttributeViewModelExtensions;
-using NationalInstruments.MotionControl.Controls.Graphs;
-using NationalInstruments.SemiconductorParametricTestSystem;
-using NationalInstruments.Vps;
 using PropertyChangedEventArgs = System.ComponentModel.PropertyChangedEventArgs;
 using PropertyChangingEventArgs = System.ComponentModel.PropertyChangingEventArgs;
 
@@ -41,7 +35,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
       {
          CreateVerticalAxisConfigurationViewModels(axisConfigurations);
          CreateTimeAxisConfigurationViewModel(axisConfigurations);
-         PlotSettingsViewModel = new WaveformPlotSettingsViewModel(instrumentViewModel);
+         PlotSettingsViewModel = new PlotSettingsViewModel(instrumentViewModel);
 
          var waveformSettings = instrumentViewModel.InstrumentMemento.WaveformSettings;
          VoltageCursorCollectionViewModel = new CursorCollectionViewModel(instrumentViewModel, waveformSettings.Cursors.VoltageCursors, PlaceVoltageCursorHandler);
@@ -66,7 +60,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
 
       public DoubleAxisConfigurationViewModel TimeAxisConfigurationViewModel { get; private set; }
 
-      public WaveformPlotSettingsViewModel PlotSettingsViewModel { get; }
+      public PlotSettingsViewModel PlotSettingsViewModel { get; }
 
       public CursorCollectionViewModel VoltageCursorCollectionViewModel { get; }
 

@@ -1,7 +1,6 @@
 using Newtonsoft.Json.Linq;
 using NationalInstruments;
 using NationalInstruments.InstrumentFramework.Axis;
-using NationalInstruments.InstrumentFramework.Controls.Waveform;
 using NationalInstruments.InstrumentFramework.Converters;
 using NationalInstruments.InstrumentFramework.Vps.Resources;
 using System;

@@ -47,6 +47,21 @@ namespace NationalInstruments.InstrumentFramework.Vps.Resources
         /// The 32x32 image that represents waveform mode.
         /// </summary>
         public const string waveform_32x32Source = "resources/images/waveform_32x32.png";
+
+        /// <summary>
+        /// The 32x32 image that a process dialog shows before its step runs.
+        /// </summary>
+        public const string processDialogInitial_32x32Source = "resources/images/processdialoginitial_32x32.png";
+
+        /// <summary>
+        /// The 32x32 image that a process dialog shows when its step succeeded.
+        /// </summary>
+        public const string processDialogSuccess_32x32Source = "resources/images/processdialogsuccess_32x32.png";
+
+        /// <summary>
+        /// The 32x32 image that a process dialog shows when its step failed.
+        /// </summary>
+        public const string processDialogFailure_32x32Source = "resources/images/processdialogfailure_32x32.png";
         #endregion
 
         #region Constructors
@@ -170,6 +185,39 @@ namespace NationalInstruments.InstrumentFramework.Vps.Resources
             get
             {
                 return GetResource(waveform_32x32Source);
+            }
+        }
+
+        /// <summary>
+        /// The image that a process dialog shows before its step runs.
+        /// </summary>
+        public static BitmapImage ProcessDialogInitial
+        {
+            get
+            {
+                return GetResource(processDialogInitial_32x32Source);
+            }
+        }
+
+        /// <summary>
+        /// The image that a process dialog shows when its step succeeded.
+        /// </summary>
+        public static BitmapImage ProcessDialogSuccess
+        {
+            get
+            {
+                return GetResource(processDialogSuccess_32x32Source);
+            }
+        }
+
+        /// <summary>
+        /// The image that a process dialog shows when its step failed.
+        /// </summary>
+        public static BitmapImage ProcessDialogFailure
+        {
+            get
+            {
+                return GetResource(processDialogFailure_32x32Source);
             }
         }
         #endregion

@@ -7,7 +7,7 @@ using NationalInstruments.Controls.Primitives;
 namespace NationalInstruments.InstrumentFramework.Vps.Internal
 {
     /// <summary>
-    /// View Model for the <see cref="NationalInstruments.InstrumentFramework.Vps.CustomTransientResponseConfigurationControlView"/>.
+    /// View Model for the <see cref="CustomTransientResponseConfigurationControlView"/>.
     /// </summary>
     internal sealed class CustomTransientResponseConfigurationControlViewModel : BaseViewModel
     {
