@@ -15,23 +15,30 @@ namespace VpsExample
         [STAThread]
         public static void Main()
         {
-            var deviceManager = new DeviceManager(new[] { new SimulatedSmuDevice("SMU1", 4) });
-            var parameters = new InstrumentConstructorParameters(
-                InstrumentFactory.UnlocalizedInstrumentName,
-                deviceManager,
-                new SimulatedSmuDriverFactory(),
-                new InstrumentNotificationCollection());
-
-            IInstrument instrument = new InstrumentFactory().CreateInstrument(parameters);
-            var instrumentViewModel = (BaseInstrumentPanelsInstrumentViewModel)instrument.CreateInstrumentViewModel(new CompositionHost());
-            var window = new Window
+            // The host runs its application first and creates instruments and their panels on the UI thread.
+            var application = new Application();
+            application.Startup += (sender, e) =>
             {
-                Title = InstrumentFactory.UnlocalizedInstrumentName,
-                Width = 1280,
-                Height = 800,
-                Content = instrumentViewModel.CreateVisualizationView(),
+                var deviceManager = new DeviceManager(new[] { new SimulatedSmuDevice("SMU1", 4) });
+                var parameters = new InstrumentConstructorParameters(
+                    InstrumentFactory.UnlocalizedInstrumentName,
+                    deviceManager,
+                    new SimulatedSmuDriverFactory(),
+                    new InstrumentNotificationCollection());
+
+                IInstrument instrument = new InstrumentFactory().CreateInstrument(parameters);
+                var instrumentViewModel = (BaseInstrumentPanelsInstrumentViewModel)instrument.CreateInstrumentViewModel(new CompositionHost());
+                instrumentViewModel.Initialize();
+                var window = new Window
+                {
+                    Title = InstrumentFactory.UnlocalizedInstrumentName,
+                    Width = 1280,
+                    Height = 800,
+                    Content = instrumentViewModel.CreateVisualizationView(),
+                };
+                window.Show();
             };
-            new Application().Run(window);
+            application.Run();
         }
     }
 }

@@ -48,11 +48,6 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
         }
 
         /// <summary>
-        /// Gets the destination terminal attribute of every supported event.
-        /// </summary>
-        public IReadOnlyDictionary<Event, IEnumAttribute<string>> DestinationTerminalForEvent => _destinationTerminalForEvent;
-
-        /// <summary>
         /// Creates a copy bound to the given channel.
         /// </summary>
         public EventsConfiguration Duplicate(Channel channel)

@@ -81,6 +81,17 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
         public IBooleanAttribute AmperagePlotVisible { get; }
 
         /// <summary>
+        /// Gets the attributes of the channel that are synchronized, with the preview waveforms and
+        /// their plot visibility, so that the views hear of a recomputed preview.
+        /// </summary>
+        public override IEnumerable<IAttribute> CollectSynchronizedAttributes()
+        {
+            return base.CollectSynchronizedAttributes()
+                .Concat(new IAttribute[] { VoltageWaveformAttribute, AmperageWaveformAttribute, VoltagePlotVisible, AmperagePlotVisible })
+                .ToList();
+        }
+
+        /// <summary>
         /// Gets a value indicating whether there is a preview to show: the instrument is in waveform
         /// acquisition mode and the channel's operating mode gave preview data.
         /// </summary>
@@ -93,8 +104,8 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
 
         /// <summary>
         /// Recomputes the preview waveforms from the operating mode settings of the associated channel
-        /// over the capture time. Pulses repeat until the capture time is filled; other outputs run once
-        /// and then hold their last level.
+        /// over the capture time. The output runs once, as the device generates it on each start, and
+        /// then holds its last level (the bias level of a pulse).
         /// </summary>
         /// <param name="instrumentMemento">The memento of the instrument.</param>
         public void UpdateWaveforms(InstrumentMemento instrumentMemento)
@@ -111,7 +122,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             }
 
             double sampleInterval = captureTime / PreviewSampleIntervals;
-            double[] levels = SampleLevels(previewSamples, operatingMode.IsPulsingMode(), sampleInterval);
+            double[] levels = SampleLevels(previewSamples, sampleInterval);
             IDoubleWaveformAttribute waveformAttribute;
             if (operatingMode.IsAnyVoltageMode())
             {
@@ -139,19 +150,12 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
         /// <summary>
         /// Samples the step sequence at every interval from 0 to the capture time (inclusive).
         /// </summary>
-        private static double[] SampleLevels(IReadOnlyList<WaveformPreviewSample> previewSamples, bool repeat, double sampleInterval)
+        private static double[] SampleLevels(IReadOnlyList<WaveformPreviewSample> previewSamples, double sampleInterval)
         {
-            double period = previewSamples.Sum(sample => sample.Duration);
             var levels = new double[PreviewSampleIntervals + 1];
             for (int i = 0; i < levels.Length; i++)
             {
-                double time = i * sampleInterval;
-                if (repeat)
-                {
-                    time %= period;
-                }
-
-                levels[i] = LevelAtTime(previewSamples, time);
+                levels[i] = LevelAtTime(previewSamples, i * sampleInterval);
             }
 
             return levels;

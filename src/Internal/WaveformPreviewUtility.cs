@@ -1,5 +1,3 @@
-using System.Linq;
-
 namespace NationalInstruments.InstrumentFramework.Vps.Internal
 {
     /// <summary>
@@ -18,19 +16,6 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             {
                 waveformPreviewChannel.UpdateWaveforms(instrumentMemento);
             }
-        }
-
-        /// <summary>
-        /// Recomputes the preview of one source-and-sample channel, for example after one of its
-        /// setpoints changed on the fly.
-        /// </summary>
-        /// <param name="instrumentMemento">The memento of the instrument.</param>
-        /// <param name="channel">The channel whose preview is recomputed.</param>
-        public static void UpdateWaveformPreview(InstrumentMemento instrumentMemento, SourceAndSampleChannel channel)
-        {
-            var waveformPreviewChannel = instrumentMemento.WaveformPreviewChannels
-                .FirstOrDefault(preview => preview.AssociatedChannelName == channel.Name.CurrentValue);
-            waveformPreviewChannel?.UpdateWaveforms(instrumentMemento);
         }
     }
 }

@@ -177,7 +177,7 @@ namespace NationalInstruments.InstrumentFramework
         void UpdateSupportedEnumValuePairsAndValue(IDictionary<T, string> supportedEnumValuePairs, T value);
     }
 
-    public abstract class Attribute<T> : IAttribute<T>
+    public abstract class Attribute<T> : IAttribute<T>, IEnumViewModelAttributeFactory
     {
         private T _currentValue;
         private bool _isReadOnly;
@@ -290,9 +290,19 @@ namespace NationalInstruments.InstrumentFramework
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
+
+        IEnumViewModelAttribute IEnumViewModelAttributeFactory.CreateEnumViewModelAttribute(IAttributeUpdateStrategy attributeUpdater, IViewModelAttribute parent, string label, EnumControlType controlType, IViewModelAttributeStrategy strategy)
+        {
+            return new EnumViewModelAttribute<T>(this, attributeUpdater, parent, label, false, controlType, strategy, ViewModelAttributeOptions.None);
+        }
+
+        IEnumViewModelAttribute IEnumViewModelAttributeFactory.CreateReadOnlyEnumViewModelAttribute(IAttributeUpdateStrategy attributeUpdater, IViewModelAttribute parent, string label)
+        {
+            return new EnumViewModelAttribute<T>(this, attributeUpdater, parent, label, true, EnumControlType.ComboBox, null, ViewModelAttributeOptions.None);
+        }
     }
 
-    public class BooleanAttribute : Attribute<bool>, IBooleanAttribute
+    public class BooleanAttribute : Attribute<bool>, IBooleanAttribute, IBooleanViewModelAttributeFactory
     {
         public BooleanAttribute(AttributeAccessBehavior accessBehavior, UpdateBehavior updateBehavior, IHelpSource helpSource, bool value, string trueValueAsString, string falseValueAsString)
             : base(accessBehavior, updateBehavior, helpSource, value)
@@ -315,6 +325,16 @@ namespace NationalInstruments.InstrumentFramework
         public override string CurrentValueAsString => CurrentValue ? TrueValueAsString : FalseValueAsString;
 
         public virtual IBooleanAttribute Duplicate() => new BooleanAttribute(this);
+
+        IBooleanViewModelAttribute IBooleanViewModelAttributeFactory.CreateBooleanViewModelAttribute(IAttributeUpdateStrategy attributeUpdater, IViewModelAttribute parent, string label, BooleanControlType controlType, IViewModelAttributeStrategy strategy)
+        {
+            return this.CreateBooleanViewModelAttribute(attributeUpdater, parent, label, controlType, strategy);
+        }
+
+        IBooleanViewModelAttribute IBooleanViewModelAttributeFactory.CreateReadOnlyBooleanViewModelAttribute(IAttributeUpdateStrategy attributeUpdater, IViewModelAttribute parent, string label)
+        {
+            return this.CreateReadOnlyBooleanViewModelAttribute(attributeUpdater, parent, label);
+        }
     }
 
     public class StringAttribute : Attribute<string>, IStringAttribute
@@ -372,7 +392,7 @@ namespace NationalInstruments.InstrumentFramework
         public virtual IIntegerAttribute Duplicate() => new IntegerAttribute(this);
     }
 
-    public class DoubleAttribute : Attribute<double>, IDoubleAttribute
+    public class DoubleAttribute : Attribute<double>, IDoubleAttribute, IDoubleViewModelAttributeFactory
     {
         public DoubleAttribute(AttributeAccessBehavior accessBehavior, UpdateBehavior updateBehavior, IHelpSource helpSource, double minimum, double maximum, double value, DoubleValueFormatter valueFormatter)
             : this(accessBehavior, updateBehavior, helpSource, minimum, maximum, value, GetPercentageIntervalForValue(value, 0.05), valueFormatter)
@@ -416,6 +436,16 @@ namespace NationalInstruments.InstrumentFramework
         }
 
         public virtual IDoubleAttribute Duplicate() => new DoubleAttribute(this);
+
+        IDoubleViewModelAttribute IDoubleViewModelAttributeFactory.CreateDoubleViewModelAttribute(IAttributeUpdateStrategy attributeUpdater, IViewModelAttribute parent, string label, global::NationalInstruments.Controls.NumericTextBoxInteractionModes numericTextBoxInteractionMode)
+        {
+            return this.CreateDoubleViewModelAttribute(attributeUpdater, parent, label, numericTextBoxInteractionMode);
+        }
+
+        IDoubleViewModelAttribute IDoubleViewModelAttributeFactory.CreateReadOnlyDoubleViewModelAttribute(IAttributeUpdateStrategy attributeUpdater, IViewModelAttribute parent, string label)
+        {
+            return this.CreateReadOnlyDoubleViewModelAttribute(attributeUpdater, parent, label);
+        }
 
         public void UpdateRange(double minimum, double maximum, IUnits units)
         {

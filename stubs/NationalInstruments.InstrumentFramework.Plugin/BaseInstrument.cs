@@ -18,13 +18,21 @@ namespace NationalInstruments.InstrumentFramework.DataCapture
 
 namespace NationalInstruments.InstrumentFramework
 {
-    public abstract class BaseInstrument<TMemento, TDriverOperations, TDeviceCapabilities> : IInstrument, IMonitorModeChangeObserver, IConnectionStatusChangeObserver, IInstrumentDebugInformation
+    internal interface IInstrumentViewModelRegistry
+    {
+        void AddViewModel(BaseInstrumentViewModel viewModel);
+
+        void RemoveViewModel(BaseInstrumentViewModel viewModel);
+    }
+
+    public abstract class BaseInstrument<TMemento, TDriverOperations, TDeviceCapabilities> : IInstrument, IMonitorModeChangeObserver, IConnectionStatusChangeObserver, IInstrumentDebugInformation, IInstrumentViewModelRegistry
         where TMemento : BaseInstrumentMemento
         where TDriverOperations : class, IDriverOperations
         where TDeviceCapabilities : class, IDeviceCapabilities
     {
         private readonly object _runLock = new object();
         private readonly List<IChannelCollectionObserver> _channelCollectionObservers = new List<IChannelCollectionObserver>();
+        private readonly List<(BaseInstrumentViewModel ViewModel, SynchronizationContext Context)> _viewModels = new List<(BaseInstrumentViewModel ViewModel, SynchronizationContext Context)>();
         private CancellationTokenSource _pollCancellation;
         private Task _pollTask;
 
@@ -162,7 +170,7 @@ namespace NationalInstruments.InstrumentFramework
                 changedAttributes = Memento.RecordChangedAttributes(updateAction.Action ?? (() => { }), CollectAxisAttributes());
                 if (!IsStopped && changedAttributes.Any() && changedAttributes.All(IsImmediateAttribute))
                 {
-                    RunWithErrorHandling(updateAction.UpdateBehavior, () => InstrumentOperations.UpdateImmediateAttributes(Memento, changedAttributes));
+                    RunWithErrorHandling(updateAction.UpdateBehavior, () => InstrumentOperations.UpdateImmediateAttributes(Memento, changedAttributes), changedAttributes);
                     updateAction.Completion?.Invoke();
                     return;
                 }
@@ -180,7 +188,7 @@ namespace NationalInstruments.InstrumentFramework
                 {
                     InstrumentOperations.UpdateConfiguration(Memento, new UpdateInformation(changedAttributes, false));
                     InstrumentOperations.QueryConfiguration(Memento);
-                });
+                }, changedAttributes);
             }
             updateAction.Completion?.Invoke();
             if (restart)
@@ -216,6 +224,7 @@ namespace NationalInstruments.InstrumentFramework
                     return;
                 }
                 IsStopped = false;
+                PostToViewModels(viewModel => viewModel.OnStart(this));
             }
 
             if (InstrumentOperations is IPollingInstrumentOperations<TMemento, TDriverOperations> pollingOperations)
@@ -230,6 +239,11 @@ namespace NationalInstruments.InstrumentFramework
         {
             CancellationTokenSource cancellation = _pollCancellation;
             cancellation?.Cancel();
+            if (!IsStopped && InstrumentOperations is ITriggeredInstrumentOperations<TMemento, TDriverOperations> triggeredOperations)
+            {
+                // An acquisition still waiting in the driver is cancelled, so the poll can end.
+                triggeredOperations.Cancel();
+            }
             if (_pollTask != null && !_pollTask.IsCompleted && Task.CurrentId != _pollTask.Id)
             {
                 _pollTask.Wait();
@@ -316,7 +330,45 @@ namespace NationalInstruments.InstrumentFramework
             }
         }
 
-        private bool RunWithErrorHandling(UpdateBehavior updateBehavior, Action action)
+        void IInstrumentViewModelRegistry.AddViewModel(BaseInstrumentViewModel viewModel)
+        {
+            _viewModels.Add((viewModel, SynchronizationContext.Current));
+        }
+
+        void IInstrumentViewModelRegistry.RemoveViewModel(BaseInstrumentViewModel viewModel)
+        {
+            _viewModels.RemoveAll(entry => entry.ViewModel == viewModel);
+        }
+
+        // The view models hear of every attribute that an update, a start, a poll or a stop changed, on the thread that created them.
+        private bool RunWithErrorHandling(UpdateBehavior updateBehavior, Action action, IEnumerable<IAttribute> changedByAction = null)
+        {
+            bool succeeded = false;
+            List<IAttribute> changedAttributes = Memento.RecordChangedAttributes(() => succeeded = RunAndHandleError(updateBehavior, action), CollectAxisAttributes(), true);
+            IReadOnlyCollection<IAttribute> notified = (changedByAction ?? Enumerable.Empty<IAttribute>()).Union(changedAttributes).ToList();
+            if (notified.Any())
+            {
+                PostToViewModels(viewModel => viewModel.OnChangeAttributes(this, notified));
+            }
+            return succeeded;
+        }
+
+        private void PostToViewModels(Action<BaseInstrumentViewModel> notification)
+        {
+            foreach ((BaseInstrumentViewModel viewModel, SynchronizationContext context) in _viewModels.ToList())
+            {
+                if (context == null)
+                {
+                    notification(viewModel);
+                }
+                else
+                {
+                    context.Post(_ => notification(viewModel), null);
+                }
+            }
+        }
+
+        private bool RunAndHandleError(UpdateBehavior updateBehavior, Action action)
         {
             try
             {
@@ -353,8 +405,8 @@ namespace NationalInstruments.InstrumentFramework
 
         private static bool IsImmediateAttribute(IAttribute attribute)
         {
-            const UpdateBehavior immediateBehaviors = UpdateBehavior.UpdateOnInitialize | UpdateBehavior.Immediate | UpdateBehavior.ApplyImmediately |
-                UpdateBehavior.UpdateImmediately | UpdateBehavior.WriteWhileRunning | UpdateBehavior.OnDemand;
+            // Only the attributes a running instrument takes on the fly (and plain display state) skip the full update.
+            const UpdateBehavior immediateBehaviors = UpdateBehavior.UpdateOnInitialize | UpdateBehavior.OnDemand;
             return (attribute.UpdateBehavior & immediateBehaviors) != UpdateBehavior.None;
         }
 

@@ -427,7 +427,7 @@ namespace NationalInstruments.InstrumentFramework
             return new StateChangeGuard(this);
         }
 
-        internal List<IAttribute> RecordChangedAttributes(Action action, IEnumerable<IAttribute> additionalAttributes)
+        internal List<IAttribute> RecordChangedAttributes(Action action, IEnumerable<IAttribute> additionalAttributes, bool includeGuardedChanges = false)
         {
             var changedAttributes = new List<IAttribute>();
             var watchedAttributes = new List<IAttribute>(CollectSynchronizedAttributes());
@@ -439,7 +439,7 @@ namespace NationalInstruments.InstrumentFramework
             watchedAttributes = watchedAttributes.Where(attribute => attribute != null).Distinct().ToList();
             System.ComponentModel.PropertyChangedEventHandler onChanged = (sender, e) =>
             {
-                if (_stateChangeGuardCount == 0 && e.PropertyName == "CurrentValue" && sender is IAttribute attribute && !changedAttributes.Contains(attribute))
+                if ((includeGuardedChanges || _stateChangeGuardCount == 0) && e.PropertyName == "CurrentValue" && sender is IAttribute attribute && !changedAttributes.Contains(attribute))
                 {
                     changedAttributes.Add(attribute);
                 }

@@ -105,6 +105,7 @@ namespace NationalInstruments.InstrumentFramework
         {
             Instrument = instrument;
             Host = host;
+            (instrument as IInstrumentViewModelRegistry)?.AddViewModel(this);
         }
 
         public IInstrument Instrument { get; }
@@ -172,6 +173,7 @@ namespace NationalInstruments.InstrumentFramework
 
             _finalizeObservers.Clear();
             _attributeActionLists.Clear();
+            (Instrument as IInstrumentViewModelRegistry)?.RemoveViewModel(this);
         }
 
         public IEnumerable<IMenuItem> GetContextMenuItems()

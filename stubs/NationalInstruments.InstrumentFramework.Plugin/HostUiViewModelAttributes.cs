@@ -276,19 +276,39 @@ namespace NationalInstruments.InstrumentFramework
 
     public class EnumViewModelAttribute<T> : EnumViewModelAttribute
     {
+        private readonly IAttribute<T> _attribute;
         private readonly IEnumAttribute<T> _enumAttribute;
 
         public EnumViewModelAttribute(IEnumAttribute<T> attribute, IAttributeUpdateStrategy attributeUpdater, IViewModelAttribute parent, string label)
-            : base(attribute, attributeUpdater, parent, label, false, EnumControlType.ComboBox, null, ViewModelAttributeOptions.None)
+            : this(attribute, attributeUpdater, parent, label, false, EnumControlType.ComboBox, null, ViewModelAttributeOptions.None)
         {
-            _enumAttribute = attribute;
+        }
+
+        public EnumViewModelAttribute(IAttribute<T> attribute, IAttributeUpdateStrategy attributeUpdater, IViewModelAttribute parent, string label, bool isReadOnly, EnumControlType controlType, IViewModelAttributeStrategy strategy, ViewModelAttributeOptions options)
+            : base(attribute, attributeUpdater, parent, label, isReadOnly, controlType, strategy, options)
+        {
+            _attribute = attribute;
+            _enumAttribute = attribute as IEnumAttribute<T>;
+        }
+
+        public T CurrentValue
+        {
+            get
+            {
+                return _attribute.CurrentValue;
+            }
+
+            set
+            {
+                UpdateValue(value, Strategy);
+            }
         }
 
         public string CurrentValueAsString
         {
             get
             {
-                return _enumAttribute.CurrentValueAsString;
+                return _attribute.CurrentValueAsString;
             }
 
             set
@@ -347,11 +367,6 @@ namespace NationalInstruments.InstrumentFramework
             return new BooleanViewModelAttribute(attribute, attributeUpdater, parent, label, isReadOnly, controlType, strategy);
         }
 
-        public static IEnumViewModelAttribute CreateEnum(IAttribute attribute, IAttributeUpdateStrategy attributeUpdater, IViewModelAttribute parent, string label, bool isReadOnly, EnumControlType controlType, IViewModelAttributeStrategy strategy, ViewModelAttributeOptions options)
-        {
-            return new EnumViewModelAttribute(attribute, attributeUpdater, parent, label, isReadOnly, controlType, strategy, options);
-        }
-
         public static IStringViewModelAttribute CreateString(IAttribute attribute, IAttributeUpdateStrategy attributeUpdater, IViewModelAttribute parent, string label, bool isReadOnly, StringControlType controlType, ViewModelAttributeOptions options)
         {
             return new StringViewModelAttribute(attribute, attributeUpdater, parent, label, isReadOnly, controlType, options);
@@ -382,7 +397,7 @@ namespace NationalInstruments.InstrumentFramework
 
         public static IEnumViewModelAttribute CreateEnumViewModelAttribute(this IBooleanAttribute attribute, IAttributeUpdateStrategy attributeUpdater, IViewModelAttribute parent = null, string label = null, EnumControlType controlType = EnumControlType.ComboBox, IViewModelAttributeStrategy strategy = null)
         {
-            return ViewModelAttributeFactory.CreateEnum(attribute, attributeUpdater, parent, label, false, controlType, strategy, ViewModelAttributeOptions.None);
+            return new EnumViewModelAttribute<bool>(attribute, attributeUpdater, parent, label, false, controlType, strategy, ViewModelAttributeOptions.None);
         }
 
         public static IBooleanViewModelAttribute CreateReadOnlyBooleanViewModelAttribute(this IBooleanAttribute attribute, IAttributeUpdateStrategy attributeUpdater, IViewModelAttribute parent = null, string label = null)
@@ -392,17 +407,17 @@ namespace NationalInstruments.InstrumentFramework
 
         public static IEnumViewModelAttribute CreateEnumViewModelAttribute<T>(this IEnumAttribute<T> attribute, IAttributeUpdateStrategy attributeUpdater, IViewModelAttribute parent = null, string label = null, EnumControlType controlType = EnumControlType.ComboBox, IViewModelAttributeStrategy strategy = null)
         {
-            return ViewModelAttributeFactory.CreateEnum(attribute, attributeUpdater, parent, label, false, controlType, strategy, ViewModelAttributeOptions.None);
+            return new EnumViewModelAttribute<T>(attribute, attributeUpdater, parent, label, false, controlType, strategy, ViewModelAttributeOptions.None);
         }
 
         public static IEnumViewModelAttribute CreateEnumViewModelAttribute<T>(this IEnumAttribute<T> attribute, IAttributeUpdateStrategy attributeUpdater, IViewModelAttribute parent, string label, EnumControlType controlType, ViewModelAttributeOptions options)
         {
-            return ViewModelAttributeFactory.CreateEnum(attribute, attributeUpdater, parent, label, false, controlType, null, options);
+            return new EnumViewModelAttribute<T>(attribute, attributeUpdater, parent, label, false, controlType, null, options);
         }
 
         public static IEnumViewModelAttribute CreateReadOnlyEnumViewModelAttribute<T>(this IEnumAttribute<T> attribute, IAttributeUpdateStrategy attributeUpdater, IViewModelAttribute parent = null, string label = null, ViewModelAttributeOptions options = ViewModelAttributeOptions.None)
         {
-            return ViewModelAttributeFactory.CreateEnum(attribute, attributeUpdater, parent, label, true, EnumControlType.ComboBox, null, options);
+            return new EnumViewModelAttribute<T>(attribute, attributeUpdater, parent, label, true, EnumControlType.ComboBox, null, options);
         }
 
         public static IStringViewModelAttribute CreateReadOnlyStringViewModelAttribute(this IStringAttribute attribute, IAttributeUpdateStrategy attributeUpdater, IViewModelAttribute parent = null, string label = null, StringControlType controlType = StringControlType.Label, ViewModelAttributeOptions options = ViewModelAttributeOptions.None)

@@ -479,7 +479,7 @@ namespace SimulatedSmu
 
         public bool IsDeviceSimulated(SourceIdentificationInformation sourceIdInfo)
         {
-            return true;
+            return State(sourceIdInfo.Source).Device.IsSimulated;
         }
 
         /// <summary>When the procedure last ran in this run of the simulated device; false if it has not.</summary>
