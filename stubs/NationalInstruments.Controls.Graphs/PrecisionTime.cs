@@ -34,8 +34,6 @@ namespace NationalInstruments
 
         public double FractionalSeconds => (_dateTime.Ticks % TimeSpan.TicksPerSecond) / (double)TimeSpan.TicksPerSecond;
 
-        public DateTime ToDateTime() => _dateTime;
-
         public string ToShortDateString() => _dateTime.ToShortDateString();
 
         public override string ToString() => _dateTime.ToString("o");

@@ -124,7 +124,7 @@ namespace SimulatedSmu
 
         public IEnumerable<string> EventDestinationTerminals(SourceIdentificationInformation sourceIdentificationInformation)
         {
-            return Enumerable.Range(0, 8).Select(line => $"/{DeviceName}/PXI_Trig{line}");
+            return Enumerable.Range(0, 8).Select(line => $"/{DeviceName}/TriggerLine{line}");
         }
 
         public string SpecialDeviceBadgeText(SourceIdentificationInformation sourceIdentificationInformation)
