@@ -12,8 +12,7 @@ namespace NationalInstruments.InstrumentFramework.Vps
         /// </summary>
         public VpsResources()
         {
-            // Loads the markup in VpsResources.xaml. That dictionary is empty at present, so every
-            // instance starts with no resources.
+            // Loads the markup in VpsResources.xaml: the styles and templates the code looks up by key.
             InitializeComponent();
         }
 
