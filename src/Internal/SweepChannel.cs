@@ -409,21 +409,26 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
         /// <inheritdoc/>
         protected internal override IEnumerable<IAttribute> CollectAttributesCausingMeasurementResetForSmuMode()
         {
-            return new List<IAttribute>
-            {
-                SweepInstrumentMode,
-                SweepScale,
-                NumberOfSweepPoints,
-                VoltageSweepStart,
-                VoltageSweepStop,
-                AmperageSweepStart,
-                AmperageSweepStop,
-                LcrFrequencySweepStart,
-                LcrFrequencySweepStop,
-                LcrDcBiasSweepStart,
-                LcrDcBiasSweepStop
-            };
+            return SweepDefinitionAttributes;
         }
+
+        /// <summary>
+        /// The attributes that define the sweep, apart from the channel's role in it.
+        /// </summary>
+        private IEnumerable<IAttribute> SweepDefinitionAttributes => new List<IAttribute>
+        {
+            SweepInstrumentMode,
+            SweepScale,
+            NumberOfSweepPoints,
+            VoltageSweepStart,
+            VoltageSweepStop,
+            AmperageSweepStart,
+            AmperageSweepStop,
+            LcrFrequencySweepStart,
+            LcrFrequencySweepStop,
+            LcrDcBiasSweepStart,
+            LcrDcBiasSweepStop
+        };
 
         /// <inheritdoc/>
         protected override void CreateSourceAttributeBasedOnChannelType(string source)
@@ -512,21 +517,8 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
         protected override IEnumerable<IAttribute> CollectSynchronizedHardwareChannelAttributes()
         {
             var attributes = base.CollectSynchronizedHardwareChannelAttributes().ToList();
-            attributes.AddRange(new IAttribute[]
-            {
-                SweepChannelType,
-                SweepInstrumentMode,
-                SweepScale,
-                NumberOfSweepPoints,
-                VoltageSweepStart,
-                VoltageSweepStop,
-                AmperageSweepStart,
-                AmperageSweepStop,
-                LcrFrequencySweepStart,
-                LcrFrequencySweepStop,
-                LcrDcBiasSweepStart,
-                LcrDcBiasSweepStop
-            });
+            attributes.Add(SweepChannelType);
+            attributes.AddRange(SweepDefinitionAttributes);
             attributes.AddRange(_smuSweepMeasurementStrategy.CollectSynchronizedAttributes());
             attributes.AddRange(_lcrSweepMeasurementStrategy.CollectSynchronizedAttributes());
             return attributes;
