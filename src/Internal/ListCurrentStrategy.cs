@@ -177,7 +177,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
 
                 // The conduction voltage mode is only written when that attribute changed in this
                 // update. The thresholds are written on every update.
-                if (updateInformation.ChangedDriverAttributes.Contains(_sourceAndSampleChannel.ConductionVoltageMode))
+                if (updateInformation?.ChangedDriverAttributes.Contains(_sourceAndSampleChannel.ConductionVoltageMode) == true)
                 {
                     driverOperations.ConfigureConductionVoltageMode(
                         sourceName, _sourceAndSampleChannel.ConductionVoltageMode.CurrentValue);

@@ -123,7 +123,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
                 driverOperations.ConfigureConductionVoltageOffThreshold(sourceName, _sourceAndSampleChannel.ConductionVoltageOffThreshold.CurrentValue);
                 // The conduction voltage mode is written only when it changed, while both
                 // thresholds are written on every update.
-                if (updateInformation.ChangedDriverAttributes.Contains(_sourceAndSampleChannel.ConductionVoltageMode))
+                if (updateInformation?.ChangedDriverAttributes.Contains(_sourceAndSampleChannel.ConductionVoltageMode) == true)
                 {
                     driverOperations.ConfigureConductionVoltageMode(sourceName, _sourceAndSampleChannel.ConductionVoltageMode.CurrentValue);
                 }

@@ -51,6 +51,7 @@ namespace NationalInstruments.InstrumentFramework
             Memento.PinMapService = parameters.PinMapService;
             Memento.ChannelsAdded += OnMementoChannelsAdded;
             Memento.ChannelsRemoved += OnMementoChannelsRemoved;
+            Memento.StateChanged += OnMementoStateChanged;
 
             var driverOperations = (TDriverOperations)DriverFactory.CreateDriverOperations(DeviceManager);
             InstrumentOperations = CreateInstrumentOperations(DriverFactory, driverOperations, NotificationCollection);
@@ -59,6 +60,7 @@ namespace NationalInstruments.InstrumentFramework
             ConfigurationLexicon = CreateConfigurationLexicon();
 
             AddDefaultChannels();
+            Memento.WatchStateChanges();
         }
 
         public string InstrumentType { get; }
@@ -164,10 +166,15 @@ namespace NationalInstruments.InstrumentFramework
 
         public void UpdateHardwareWithAction(IUpdateAction updateAction)
         {
+            UpdateHardware(updateAction, Enumerable.Empty<IAttribute>());
+        }
+
+        private void UpdateHardware(IUpdateAction updateAction, IEnumerable<IAttribute> changedBeforeAction)
+        {
             List<IAttribute> changedAttributes;
             lock (_runLock)
             {
-                changedAttributes = Memento.RecordChangedAttributes(updateAction.Action ?? (() => { }), CollectAxisAttributes());
+                changedAttributes = changedBeforeAction.Union(Memento.RecordChangedAttributes(updateAction.Action ?? (() => { }), CollectAxisAttributes())).ToList();
                 if (!IsStopped && changedAttributes.Any() && changedAttributes.All(IsImmediateAttribute))
                 {
                     RunWithErrorHandling(updateAction.UpdateBehavior, () => InstrumentOperations.UpdateImmediateAttributes(Memento, changedAttributes), changedAttributes);
@@ -416,6 +423,16 @@ namespace NationalInstruments.InstrumentFramework
                 .SelectMany(manager => manager.AxisConfigurations)
                 .SelectMany(axisConfiguration => axisConfiguration.CollectSynchronizedAttributes())
                 .ToList();
+        }
+
+        // A synchronized attribute changed outside an update (no update holds the run lock on this thread): it is pushed
+        // to the hardware as UpdateHardwareWithAction would push it.
+        private void OnMementoStateChanged(object sender, IAttribute attribute)
+        {
+            if (!Monitor.IsEntered(_runLock))
+            {
+                UpdateHardware(new UpdateAction(null), new[] { attribute });
+            }
         }
 
         private void OnMementoChannelsAdded(object sender, IEnumerable<IChannel> channels)

@@ -364,6 +364,7 @@ namespace NationalInstruments.InstrumentFramework
     {
         private readonly List<IChannel> _channels = new List<IChannel>();
         private int _stateChangeGuardCount;
+        private List<IAttribute> _stateWatchedAttributes = new List<IAttribute>();
 
         protected BaseInstrumentMemento(IDeviceManager deviceManager, IChannelQueueManager channelQueueManager, IDriverAttributeFactory driverAttributeFactory, INameValidator nameValidator, IInstrumentNotificationCollection notificationCollection)
         {
@@ -394,6 +395,8 @@ namespace NationalInstruments.InstrumentFramework
         public event EventHandler<IEnumerable<IChannel>> ChannelsAdded;
 
         public event EventHandler<IEnumerable<IChannel>> ChannelsRemoved;
+
+        internal event EventHandler<IAttribute> StateChanged;
 
         public IEnumerable<IChannel> Channels => _channels;
 
@@ -430,13 +433,7 @@ namespace NationalInstruments.InstrumentFramework
         internal List<IAttribute> RecordChangedAttributes(Action action, IEnumerable<IAttribute> additionalAttributes, bool includeGuardedChanges = false)
         {
             var changedAttributes = new List<IAttribute>();
-            var watchedAttributes = new List<IAttribute>(CollectSynchronizedAttributes());
-            foreach (BaseChannel channel in Channels.OfType<BaseChannel>())
-            {
-                watchedAttributes.AddRange(channel.CollectSynchronizedAttributes());
-            }
-            watchedAttributes.AddRange(additionalAttributes);
-            watchedAttributes = watchedAttributes.Where(attribute => attribute != null).Distinct().ToList();
+            List<IAttribute> watchedAttributes = CollectWatchedAttributes(additionalAttributes);
             System.ComponentModel.PropertyChangedEventHandler onChanged = (sender, e) =>
             {
                 if ((includeGuardedChanges || _stateChangeGuardCount == 0) && e.PropertyName == "CurrentValue" && sender is IAttribute attribute && !changedAttributes.Contains(attribute))
@@ -458,13 +455,49 @@ namespace NationalInstruments.InstrumentFramework
                 {
                     attribute.PropertyChanged -= onChanged;
                 }
+                WatchStateChanges();
             }
             return changedAttributes;
         }
 
+        // The state-change watcher: follows the synchronized attributes of the memento and its channels and reports a
+        // change of a current value while no guard is held.
+        internal void WatchStateChanges()
+        {
+            List<IAttribute> attributes = CollectWatchedAttributes(Enumerable.Empty<IAttribute>());
+            foreach (IAttribute attribute in _stateWatchedAttributes.Except(attributes))
+            {
+                attribute.PropertyChanged -= OnStateWatchedAttributeChanged;
+            }
+            foreach (IAttribute attribute in attributes.Except(_stateWatchedAttributes))
+            {
+                attribute.PropertyChanged += OnStateWatchedAttributeChanged;
+            }
+            _stateWatchedAttributes = attributes;
+        }
+
+        private void OnStateWatchedAttributeChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        {
+            if (_stateChangeGuardCount == 0 && e.PropertyName == "CurrentValue")
+            {
+                StateChanged?.Invoke(this, (IAttribute)sender);
+            }
+        }
+
+        private List<IAttribute> CollectWatchedAttributes(IEnumerable<IAttribute> additionalAttributes)
+        {
+            var attributes = new List<IAttribute>(CollectSynchronizedAttributes());
+            foreach (BaseChannel channel in Channels.OfType<BaseChannel>())
+            {
+                attributes.AddRange(channel.CollectSynchronizedAttributes());
+            }
+            attributes.AddRange(additionalAttributes);
+            return attributes.Where(attribute => attribute != null).Distinct().ToList();
+        }
+
         public virtual IEnumerable<IAttribute> CollectSynchronizedAttributes()
         {
-            return new List<IAttribute> { MonitorMode, DebugStatus, ConnectionStatus };
+            return new List<IAttribute> { MonitorMode, DebugStatus, ConnectionStatus, DebugConfiguration.InstrumentDebugState };
         }
 
         public virtual void ExchangeConfiguration(IConfigurationLexicon lexicon, JContainer container, bool export)

@@ -140,9 +140,10 @@ namespace NationalInstruments.InstrumentFramework
 
         protected IInstrumentViewModel InstrumentViewModel { get; }
 
+        // The run command starts a stopped instrument and stops a running one, so it can run in either state.
         protected virtual bool CanExecuteRunCommand(object canExecuteParameter)
         {
-            return InstrumentViewModel.Instrument.CanStart;
+            return true;
         }
     }
 
