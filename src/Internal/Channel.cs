@@ -1241,8 +1241,8 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
         /// Queries impedance measurements caused by open compensation.
         /// </summary>
         /// <returns>
-        /// Item1 is resistance component of the open compensation data
-        /// Item2 is reactance component of the open compensation data
+        /// Item1 is conductance component of the open compensation data
+        /// Item2 is susceptance component of the open compensation data
         /// </returns>
         internal (double, double) QueryOpenCompensationMeasurementValues(IDriverOperations driverOperations, string sourceName, bool openCompensationEnabled, string openCompensationLastPerformedDate)
         {

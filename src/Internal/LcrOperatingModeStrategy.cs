@@ -191,10 +191,10 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
                 _sourceAndSampleChannel.QueryCompensationLastPerformedDate(driverOperations,
                     _sourceAndSampleChannel.SourceIdInfo, CableCompensationProcedureType.OpenCustom);
 
-            (double susceptance, double conductance) = _sourceAndSampleChannel.QueryOpenCompensationMeasurementValues(
+            (double conductance, double susceptance) = _sourceAndSampleChannel.QueryOpenCompensationMeasurementValues(
                 driverOperations, channelName, openCompensationEnabled, openCompensationDate);
 
-            (double reactance, double resistance) = _sourceAndSampleChannel.QueryShortCompensationMeasurementValues(
+            (double resistance, double reactance) = _sourceAndSampleChannel.QueryShortCompensationMeasurementValues(
                 driverOperations, channelName, shortCompensationEnabled, shortCompensationDate);
 
             (double measuredResistance, double measuredReactance) =

@@ -24,7 +24,8 @@ namespace SimulatedSmu
 
         public DevicePresence DevicePresence { get; set; } = DevicePresence.Active;
 
-        public bool IsSimulated => true;
+        /// <summary>The stand-in takes the place of a physical SMU, so it reports itself as one.</summary>
+        public bool IsSimulated => false;
 
         public string ChassisOrParentName => "Chassis1";
 

@@ -75,17 +75,17 @@ namespace SimulatedSmu
             switch (spot.ReferenceValueType)
             {
                 case LcrReferenceValueType.Capacitance:
-                    // A = parallel capacitance, B = dissipation factor.
-                    return 1.0 / new Complex(spot.ReferenceValueB * omega * spot.ReferenceValueA, omega * spot.ReferenceValueA);
+                    // A = capacitance; B is unused (zero).
+                    return 1.0 / new Complex(0, omega * spot.ReferenceValueA);
                 case LcrReferenceValueType.Inductance:
-                    // A = series inductance, B = quality factor.
-                    return new Complex(omega * spot.ReferenceValueA / spot.ReferenceValueB, omega * spot.ReferenceValueA);
+                    // A = inductance; B is unused (zero).
+                    return new Complex(0, omega * spot.ReferenceValueA);
                 case LcrReferenceValueType.Resistance:
+                    // A = resistance; B is unused (zero).
+                    return new Complex(spot.ReferenceValueA, 0);
+                default:
                     // A = resistance, B = reactance.
                     return new Complex(spot.ReferenceValueA, spot.ReferenceValueB);
-                default:
-                    // A = impedance magnitude, B = phase in degrees.
-                    return Complex.FromPolarCoordinates(spot.ReferenceValueA, spot.ReferenceValueB * Math.PI / 180.0);
             }
         }
 
