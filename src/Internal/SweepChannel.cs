@@ -234,8 +234,9 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             }
 
             driverOperations.ConfigureMeasureSettingsForSequenceMode(sourceName);
-            // The sweep is sourced as soon as it runs, so the output is on.
-            driverOperations.ConfigureOutputEnable(sourceName, true);
+            // The output is on for a run only: the update that starts one enables it, any other
+            // update turns it off.
+            driverOperations.ConfigureOutputEnable(sourceName, updateInformation.IsVisitingStartedState);
         }
 
         #endregion
@@ -687,6 +688,9 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
                 driverOperations.ConfigureLcrAmperageBiasLevel(sourceName, lcrConfiguration.LcrAmperageBiasLevel.CurrentValue);
             }
 
+            // The range source and load values go first: the impedance ranges below come from them.
+            lcrConfiguration.ConfigureLcrImpedanceRangeAndLoadConfiguration(driverOperations, sourceName);
+
             // The cache holds the X values of the sweep plots and, for a frequency sweep against a
             // load configuration, the impedance range at every frequency.
             lcrConfiguration.LcrSweepSequenceCache.UpdateSweepSequenceData(sweepSequence);
@@ -695,7 +699,6 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
                 : Array.Empty<double>();
             lcrConfiguration.LcrSweepSequenceCache.UpdateSweepSequenceImpedanceRanges(impedanceRanges);
 
-            lcrConfiguration.ConfigureLcrImpedanceRangeAndLoadConfiguration(driverOperations, sourceName);
             driverOperations.ConfigureLcrAutomaticLevelControl(sourceName, lcrConfiguration.LcrAutomaticLevelControl.CurrentValue);
             driverOperations.ConfigureLcrDcBiasAutomaticLevelControl(sourceName, lcrConfiguration.LcrDcBiasAutomaticLevelControl.CurrentValue);
             driverOperations.ConfigureLcrMeasurementTime(sourceName, lcrConfiguration.LcrMeasurementTime.CurrentValue);

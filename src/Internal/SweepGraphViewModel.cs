@@ -66,10 +66,14 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
         }
 
         /// <summary>
-        /// Gets the placeholder shown while there is nothing to plot. It has no channel, no axes
-        /// and no data.
+        /// Gets the placeholder shown while there is nothing to plot. It has no channel and no
+        /// data; its axes belong to no instrument and serve only the axis settings.
         /// </summary>
-        public static SweepGraphViewModel Empty { get; } = new SweepGraphViewModel(null, null, new Dictionary<MeasurementType, DoubleAxisConfigurationViewModel>());
+        public static SweepGraphViewModel Empty { get; } = new SweepGraphViewModel(null, null, new Dictionary<MeasurementType, DoubleAxisConfigurationViewModel>())
+        {
+            HorizontalAxisConfigurationViewModel = new DoubleAxisConfigurationViewModel(new DoubleAxisConfiguration(string.Empty, Constants.SweepModeRangeAdjuster, 0, 10, System.Windows.Controls.Orientation.Horizontal, Units.None, true), null, null),
+            VerticalAxisConfigurationViewModel = new DoubleAxisConfigurationViewModel(new DoubleAxisConfiguration(string.Empty, Constants.SweepModeRangeAdjuster, 0, 10, System.Windows.Controls.Orientation.Vertical, Units.None, true), null, null)
+        };
 
         /// <summary>
         /// Gets the measurement plotted on the vertical axis: the LCR measurement, or for the SMU

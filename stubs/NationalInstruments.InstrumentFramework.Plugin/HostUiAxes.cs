@@ -45,7 +45,7 @@ namespace NationalInstruments.InstrumentFramework.Axis
             AxisConfiguration = axisConfiguration;
             InstrumentViewModel = instrumentViewModel;
             ActionList = AttributeActionListFactory.CreateViewModelAttributeActionList(NotifyPropertyChanged);
-            InstrumentViewModel.AddAttributeActionList(ActionList);
+            InstrumentViewModel?.AddAttributeActionList(ActionList);
         }
 
         public AxisConfiguration AxisConfiguration { get; }
@@ -73,7 +73,7 @@ namespace NationalInstruments.InstrumentFramework.Axis
             : base(axisConfiguration, instrumentViewModel)
         {
             _axisConfiguration = axisConfiguration;
-            IInstrument instrument = instrumentViewModel.Instrument;
+            IInstrument instrument = instrumentViewModel?.Instrument;
             AutoScale = axisConfiguration.AutoScale.CreateBooleanViewModelAttribute(instrument, parent, "Autoscale");
             Minimum = axisConfiguration.Minimum.CreateDoubleViewModelAttribute(instrument, parent, "Minimum");
             Maximum = axisConfiguration.Maximum.CreateDoubleViewModelAttribute(instrument, parent, "Maximum");

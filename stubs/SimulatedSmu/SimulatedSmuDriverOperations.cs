@@ -1014,6 +1014,7 @@ namespace SimulatedSmu
         public void StopOutput(SourceIdentificationInformation sourceIdInfo, OperatingMode operatingMode)
         {
             State(sourceIdInfo.Source).GenerationStart = null;
+            ConfigureOutputEnable(sourceIdInfo.Source, false);
         }
 
         #endregion
