@@ -38,7 +38,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Tests
             var second = new NIDCPowerInstrument("SMU2");
             second.ChannelGroups["Vdd"] = new List<string> { "2" };
             second.ChannelGroups["Io"] = new List<string> { "3" };
-            var multimeter = SimulatedSmuFixture.Stand<PinMapInstrument>(("Name", "DMM1"), ("InstrumentType", "NIDMMInstrument"));
+            var multimeter = SimulatedSmuFixture.Stand<PinMapInstrument>(("Name", "DMM1"), ("InstrumentType", "Multimeter"));
 
             var groups = PinMapHelpers.GetDCPowerChannelGroups(new PinMapInstrument[] { first, multimeter, second });
 

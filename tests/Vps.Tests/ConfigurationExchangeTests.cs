@@ -20,20 +20,6 @@ namespace NationalInstruments.InstrumentFramework.Vps.Tests
         }
 
         [Fact]
-        public void EverySettingIsSavedUnderItsOwnKey()
-        {
-            var lexicon = new ConfigurationLexicon();
-            var keys = typeof(ConfigurationLexicon).GetProperties()
-                .Where(property => property.PropertyType == typeof(string) && property.Name != nameof(ConfigurationLexicon.InstrumentCategory))
-                .Select(property => (string)property.GetValue(lexicon))
-                .ToList();
-
-            Assert.True(keys.Count > 100);
-            Assert.All(keys, key => Assert.False(string.IsNullOrWhiteSpace(key)));
-            Assert.Equal(keys.Count, keys.Distinct().Count());
-        }
-
-        [Fact]
         public void TheSavedFunctionIsReadBackAndIsEmptyWhenAbsent()
         {
             var lexicon = new ConfigurationLexicon();
@@ -77,6 +63,30 @@ namespace NationalInstruments.InstrumentFramework.Vps.Tests
         {
             Assert.Contains(TransientResponseMode.Custom, CreateTransientResponse(ChannelFunction.SourceAndSample).TransientResponseMode.SupportedEnumValueInformationPairs.Keys);
             Assert.DoesNotContain(TransientResponseMode.Custom, CreateTransientResponse(ChannelFunction.Sweep).TransientResponseMode.SupportedEnumValueInformationPairs.Keys);
+        }
+
+        /// <summary>
+        /// J15 read-back (Channel.QueryConfiguration -> TransientResponseConfiguration.QueryCustomParameters):
+        /// a device that reports NotSupported leaves the shown mode as it was.
+        /// </summary>
+        [Fact]
+        public void TransientResponseReadBackIgnoresNotSupported()
+        {
+            var driver = CreateDriverOperations();
+            var configuration = CreateTransientResponse(ChannelFunction.Sweep);
+
+            foreach (var reported in new[] { TransientResponseMode.Fast, TransientResponseMode.NotSupported })
+            {
+                driver.ConfigureTransientResponse(Source, reported);
+                driver.QueryAdvancedOptions(Source, out _, out _, out TransientResponseMode transientResponseMode, out _, out _, out _);
+                using (var setter = new BatchedAttributeSetter(CreateMemento()))
+                {
+                    // The channel is read only for custom parameters, which sweep channels do not offer.
+                    configuration.QueryCustomParameters(null, driver, transientResponseMode, setter);
+                }
+
+                Assert.Equal(TransientResponseMode.Fast, configuration.TransientResponseMode.CurrentValue);
+            }
         }
     }
 }

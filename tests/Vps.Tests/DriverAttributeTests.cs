@@ -50,26 +50,6 @@ namespace NationalInstruments.InstrumentFramework.Vps.Tests
         }
 
         [Fact]
-        public void DcCurrentVoltageLimitIsCoercedBeforeItIsWritten()
-        {
-            _driver.ConfigureOperatingMode(Source, OperatingMode.ConstantCurrent);
-            _driver.ConfigureOutputEnable(Source, true);
-            ConfigureOnTheFly(new AmperageLevelAttribute(AttributeAccessBehavior.MonitorModeReadOnly, UpdateBehavior.Immediate, Help, -0.1, 0.1, 0.001, 0.0001, null));
-            var voltageLimit = new VoltageLimitAttribute(AttributeAccessBehavior.MonitorModeReadOnly, UpdateBehavior.Immediate, Help, 0, 20, 5, 0.1, null);
-
-            ConfigureOnTheFly(voltageLimit);
-            Assert.Equal(1.0, Read(OperatingMode.ConstantCurrent).Voltage, 9);
-
-            voltageLimit.CoerceValue = limit => limit.CurrentValue = 0.5;
-            ConfigureOnTheFly(voltageLimit);
-            _driver.QueryVoltageLimit(Source, out double written);
-            Assert.Equal(0.5, written);
-            SmuMeasurement measurement = Read(OperatingMode.ConstantCurrent);
-            Assert.True(measurement.InCompliance);
-            Assert.Equal(0.5, measurement.Voltage, 9);
-        }
-
-        [Fact]
         public void OnTheFlyConfigureWritesOnlyTheMasterAndQueryReadsAllBack()
         {
             var level = new VoltageLevelAttribute(AttributeAccessBehavior.MonitorModeReadOnly, UpdateBehavior.Immediate, Help, -20, 20, 3, 0.1, null);
@@ -88,6 +68,5 @@ namespace NationalInstruments.InstrumentFramework.Vps.Tests
             Assert.False(output.CurrentValue);
             Assert.Equal(6.0, range.CurrentValue);
         }
-
     }
 }

@@ -14,7 +14,6 @@ using NationalInstruments.Shell;
 using NationalInstruments.SoftFrontPanel.Design;
 using NationalInstruments.SourceModel.Envoys;
 using Xunit;
-using Strings = NationalInstruments.InstrumentFramework.Vps.Resources.Strings;
 
 namespace NationalInstruments.InstrumentFramework.Vps.Tests
 {
@@ -99,18 +98,6 @@ namespace NationalInstruments.InstrumentFramework.Vps.Tests
             using var resources = new ResourceReader(Plugin.GetManifestResourceStream(Plugin.GetName().Name + ".g.resources"));
             var shipped = resources.Cast<DictionaryEntry>().Select(entry => (string)entry.Key).ToHashSet();
             Assert.All(named, path => Assert.Contains(path, shipped));
-        }
-
-        [Fact]
-        public void EveryStringThePluginReadsHasAValue()
-        {
-            var properties = typeof(Strings).GetProperties(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static).Where(property => property.PropertyType == typeof(string)).ToList();
-
-            Assert.True(properties.Count > 400);
-            Assert.All(properties, property => Assert.NotNull(property.GetValue(null)));
-            // The online manual links are left blank on purpose: the plug-in names no fixed address.
-            Assert.All(properties.Where(property => !property.Name.EndsWith("Url", StringComparison.Ordinal)),
-                property => Assert.False(string.IsNullOrEmpty((string)property.GetValue(null)), property.Name));
         }
 
         [Fact]

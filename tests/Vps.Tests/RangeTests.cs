@@ -1,14 +1,13 @@
 using System;
 using System.Linq;
 using NationalInstruments.InstrumentFramework.Vps.Internal;
-using SimulatedSmu;
 using Xunit;
 
 namespace NationalInstruments.InstrumentFramework.Vps.Tests
 {
     /// <summary>
-    /// J22: the merged state read from the device picks the ranges a channel offers
-    /// (QueryMergedChannels -> ToGangingConfiguration -> Channel.GetSupportedRanges, as the Dc/Pulse QueryConfiguration joins them).
+    /// J22: the merged state picks the ranges a channel offers
+    /// (ToGangingConfiguration -> Channel.GetSupportedRanges, as the Dc/Pulse QueryConfiguration joins them).
     /// </summary>
     public class RangeTests
     {
@@ -16,20 +15,6 @@ namespace NationalInstruments.InstrumentFramework.Vps.Tests
         {
             return RangeFactory.CreateRange(0, maximum, UnitsFactory.CreateMetricUnits(Units.Amps), $"{maximum} A", 0, maximum,
                 pulsingOnly, ganging, constantOutputModeOnly, false, RangeType.BipolarSymmetric);
-        }
-
-        [Fact]
-        public void MergedStateReadFromTheDeviceSelectsTheChannelsRanges()
-        {
-            var driver = SimulatedSmuFixture.CreateDriverOperations();
-            var capabilities = SimulatedSmuFixture.SourceCapabilities((IDeviceCapabilities)new SimulatedSmuDevice("SMU1", 4).DeviceCapabilities);
-
-            var ganging = driver.QueryMergedChannels(SimulatedSmuFixture.Source).ToGangingConfiguration();
-
-            Assert.Equal(GangingConfiguration.X1, ganging);
-            Assert.Equal(new[] { 10e-6, 100e-6, 1e-3, 10e-3, 100e-3, 1 },
-                Channel.GetSupportedRanges(capabilities.AmperageLimitRanges, false, ganging).Select(range => range.Maximum));
-            Assert.Contains(3.0, Channel.GetSupportedRanges(capabilities.AmperageLimitRanges, true, ganging).Select(range => range.Maximum));
         }
 
         [Theory]

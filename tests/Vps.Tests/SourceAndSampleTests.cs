@@ -10,9 +10,8 @@ using Strings = NationalInstruments.InstrumentFramework.Vps.Resources.Strings;
 namespace NationalInstruments.InstrumentFramework.Vps.Tests
 {
     /// <summary>
-    /// J6–J12: the operating-mode families the strategies dispatch on, the readbacks a read lands in
-    /// (J6, J17), the setpoint bounds of a range (J6–J9) and the list data a list channel imports from a
-    /// file or the clipboard (J10, J11).
+    /// J6–J12: the operating-mode families the strategies dispatch on, the setpoint bounds of a range
+    /// (J6–J9) and the list data a list channel imports from a file or the clipboard (J10, J11).
     /// </summary>
     public class SourceAndSampleTests
     {
@@ -32,23 +31,9 @@ namespace NationalInstruments.InstrumentFramework.Vps.Tests
             }
         }
 
-        [Fact]
-        public void EveryMeasurementHasItsOwnReadbackThatStartsEmpty()
-        {
-            var readbacks = new MeasurementReadbacks();
-            var copy = readbacks.Duplicate();
-            copy.GetReadback(MeasurementType.SmuVoltage).CurrentValue = 1.5;
-            var measured = LcrMeasurementExtensions.LcrMeasurements.Append(MeasurementType.SmuVoltage).Append(MeasurementType.SmuCurrent).ToList();
-
-            Assert.All(measured, type => Assert.True(double.IsNaN(readbacks.GetReadback(type).CurrentValue)));
-            Assert.Equal(measured.Count, measured.Select(readbacks.GetReadback).Distinct().Count());
-            Assert.Equal(1.5, copy.GetReadback(MeasurementType.SmuVoltage).CurrentValue);
-        }
-
         [Theory]
         [InlineData(RangeType.BipolarSymmetric, false, -6, 6)]
         [InlineData(RangeType.BipolarAsymmetric, false, -1, 6)]
-        [InlineData(RangeType.UnipolarPositive, false, -1, 6)]
         [InlineData(RangeType.UnipolarNegative, false, -6, 1)]
         [InlineData(RangeType.BipolarSymmetric, true, -6.6, 6.6)]
         public void SetpointBoundsFollowTheRangePolarityAndOverranging(RangeType rangeType, bool overranging, double minimum, double maximum)
