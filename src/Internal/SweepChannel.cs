@@ -314,7 +314,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
         protected override double DefaultValueOfSourceDelayBasedOnChannelType => Constants.DefaultSourceDelayForSweepMode;
 
         /// <summary>
-        /// Gets nothing: sweep channels are not exported to TestStand.
+        /// Gets nothing: sweep channels are not part of the sequencer session export.
         /// </summary>
         public override IEnumerable<IAttributeDisplayInformation> CollectAttributesForTestStandExport()
         {

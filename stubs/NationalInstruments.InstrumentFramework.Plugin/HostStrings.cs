@@ -35,7 +35,7 @@ namespace NationalInstruments.InstrumentFramework.Resources
 
         public static string StepCount => "Step Count";
 
-        public static string TestStandExportErrorForDebugControlMode => "The configuration cannot be exported to TestStand while debugging in control mode.";
+        public static string TestStandExportErrorForDebugControlMode => "The configuration cannot be part of a sequencer session export while debugging in control mode.";
 
         public static string Timing => "Timing";
 

@@ -1,4 +1,4 @@
-// Stand-in for the host application's instrument framework: TestStand export operations and the configuration lexicon (JSON exchange of attribute values).
+// Stand-in for the host application's instrument framework: sequencer session export operations and the configuration lexicon (JSON exchange of attribute values).
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Stands in for the SMU and its driver: the host framework's side of the simulated driver (start/stop, sessions for TestStand).
+// Stands in for the SMU and its driver: the host framework's side of the simulated driver (start/stop, sessions for the sequencer session export).
 using System;
 using System.Collections.Generic;
 using System.Linq;
