@@ -21,11 +21,6 @@ namespace NationalInstruments.Controls
     {
         private readonly List<ChartSample<TIndex, TData>> _samples = new List<ChartSample<TIndex, TData>>();
 
-        public ChartCollection()
-            : this(int.MaxValue)
-        {
-        }
-
         public ChartCollection(int capacity)
         {
             Capacity = capacity;

@@ -3,7 +3,7 @@ using System;
 
 namespace NationalInstruments
 {
-    public struct PrecisionTimeSpan : IComparable<PrecisionTimeSpan>
+    public struct PrecisionTimeSpan
     {
         public PrecisionTimeSpan(double seconds)
         {
@@ -11,10 +11,6 @@ namespace NationalInstruments
         }
 
         public double TotalSeconds { get; }
-
-        public int CompareTo(PrecisionTimeSpan other) => TotalSeconds.CompareTo(other.TotalSeconds);
-
-        public override string ToString() => TotalSeconds.ToString();
     }
 
     public struct PrecisionDateTime : IComparable<PrecisionDateTime>, IEquatable<PrecisionDateTime>
@@ -44,17 +40,7 @@ namespace NationalInstruments
 
         public bool Equals(PrecisionDateTime other) => _dateTime == other._dateTime;
 
-        public override bool Equals(object obj) => obj is PrecisionDateTime other && Equals(other);
-
-        public override int GetHashCode() => _dateTime.GetHashCode();
-
-        public static PrecisionTimeSpan operator -(PrecisionDateTime left, PrecisionDateTime right) => new PrecisionTimeSpan((left._dateTime - right._dateTime).TotalSeconds);
-
         public static PrecisionDateTime operator +(PrecisionDateTime left, PrecisionTimeSpan right) => new PrecisionDateTime(left._dateTime.AddTicks((long)(right.TotalSeconds * TimeSpan.TicksPerSecond)));
-
-        public static bool operator ==(PrecisionDateTime left, PrecisionDateTime right) => left.Equals(right);
-
-        public static bool operator !=(PrecisionDateTime left, PrecisionDateTime right) => !left.Equals(right);
 
         public static bool operator <(PrecisionDateTime left, PrecisionDateTime right) => left._dateTime < right._dateTime;
 

@@ -150,9 +150,6 @@ namespace NationalInstruments.InstrumentFramework.Controls
 
     public interface IDivisionInformation
     {
-        int HorizontalDivisions { get; }
-
-        int VerticalDivisions { get; }
     }
 
     public sealed class GraphDivisions : IDivisionInformation

@@ -32,15 +32,11 @@ namespace NationalInstruments.InstrumentFramework.Controls
 
         ICommand CloseCommand { get; }
 
-        ProcessDialogState ProcessDialogState { get; }
-
         string Title { get; }
 
         string Header { get; }
 
         string Message { get; }
-
-        Uri OnlineManualUrl { get; }
 
         FrameworkElement ProcessStatusImage { get; }
 

@@ -28,17 +28,11 @@ namespace NationalInstruments.InstrumentFramework
 
         AttributeAccess Access { get; }
 
-        AttributeAccessBehavior AccessBehavior { get; }
-
         UpdateBehavior UpdateBehavior { get; }
 
         IHelpSource HelpSource { get; }
 
-        bool IsReadOnly { get; }
-
         bool Available { get; }
-
-        bool IsDirty { get; }
 
         string CurrentValueAsString { get; }
 
@@ -87,13 +81,9 @@ namespace NationalInstruments.InstrumentFramework
     {
         double Minimum { get; }
 
-        double Maximum { get; }
-
         double Interval { get; set; }
 
         IUnits Units { get; }
-
-        DoubleValueFormatter ValueFormatter { get; }
 
         string FormattedValueWithUnits { get; }
 
@@ -120,8 +110,6 @@ namespace NationalInstruments.InstrumentFramework
 
         void AddRange(IEnumerable<T> values);
 
-        void Clear();
-
         IArrayAttribute<T> Duplicate();
     }
 
@@ -132,8 +120,6 @@ namespace NationalInstruments.InstrumentFramework
         double Maximum { get; }
 
         IUnits Units { get; }
-
-        DoubleValueFormatter ValueFormatter { get; }
 
         string ColumnName { get; }
 
@@ -147,8 +133,6 @@ namespace NationalInstruments.InstrumentFramework
     public interface IEnumValueInformation
     {
         string ValueAsString { get; set; }
-
-        int Group { get; set; }
 
         bool Enabled { get; set; }
     }
@@ -329,11 +313,6 @@ namespace NationalInstruments.InstrumentFramework
         IBooleanViewModelAttribute IBooleanViewModelAttributeFactory.CreateBooleanViewModelAttribute(IAttributeUpdateStrategy attributeUpdater, IViewModelAttribute parent, string label, BooleanControlType controlType, IViewModelAttributeStrategy strategy)
         {
             return this.CreateBooleanViewModelAttribute(attributeUpdater, parent, label, controlType, strategy);
-        }
-
-        IBooleanViewModelAttribute IBooleanViewModelAttributeFactory.CreateReadOnlyBooleanViewModelAttribute(IAttributeUpdateStrategy attributeUpdater, IViewModelAttribute parent, string label)
-        {
-            return this.CreateReadOnlyBooleanViewModelAttribute(attributeUpdater, parent, label);
         }
     }
 
@@ -558,11 +537,6 @@ namespace NationalInstruments.InstrumentFramework
         public void AddRange(IEnumerable<T> values)
         {
             CurrentValue = GetCurrentValueOfArray().Concat(values).ToArray();
-        }
-
-        public void Clear()
-        {
-            CurrentValue = new T[0];
         }
 
         public virtual IArrayAttribute<T> Duplicate() => new ArrayAttribute<T>(this);

@@ -99,11 +99,7 @@ namespace NationalInstruments.InstrumentFramework
 
         IBooleanAttribute Enabled { get; }
 
-        IChannelCollection ChannelCollection { get; }
-
         DeviceIdentificationInformation DeviceIdInfo { get; }
-
-        DevicePresence DevicePresence { get; }
 
         PinSiteConfiguration PinSiteConfiguration { get; }
     }

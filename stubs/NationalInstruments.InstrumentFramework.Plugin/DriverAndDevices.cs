@@ -19,9 +19,7 @@ namespace NationalInstruments.InstrumentFramework
 
     public enum SessionType
     {
-        Default,
-        Legacy,
-        ChannelGroup
+        Default
     }
 
     public sealed class SourceIdentificationInformation : IEquatable<SourceIdentificationInformation>
@@ -177,7 +175,6 @@ namespace NationalInstruments.InstrumentFramework
 
     public interface INameValidator
     {
-        bool IsValidName(string name);
     }
 
     public interface IExceptionTranslator

@@ -7,8 +7,7 @@ namespace NationalInstruments.FeatureToggles
     public enum CodeReadiness
     {
         Incomplete,
-        SemiVerified,
-        Release
+        SemiVerified
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = false)]

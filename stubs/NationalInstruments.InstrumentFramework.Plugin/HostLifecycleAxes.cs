@@ -263,8 +263,6 @@ namespace NationalInstruments.InstrumentFramework.Axis
         void OnAddAxisConfigurations(IEnumerable<AxisConfiguration> addedAxisConfigurations);
 
         void OnRemoveAxisConfigurations(IEnumerable<AxisConfiguration> removedAxisConfigurations);
-
-        void UpdateAxisConfigurations(IEnumerable<AxisConfiguration> axisConfigurations);
     }
 
     public interface IAxisConfigurationProvider
@@ -283,8 +281,6 @@ namespace NationalInstruments.InstrumentFramework.Axis
         void RemoveAxisConfiguration(AxisConfiguration axisConfiguration);
 
         IEnumerable<AxisConfiguration> AddAttributeSourceObserver(IAxisAttributeSourceObserver observer);
-
-        void RemoveAttributeSourceObserver(IAxisAttributeSourceObserver observer);
     }
 
     public sealed class AxisConfigurationManager : IAxisConfigurationManager
@@ -317,11 +313,6 @@ namespace NationalInstruments.InstrumentFramework.Axis
         {
             _observers.Add(observer);
             return AxisConfigurations;
-        }
-
-        public void RemoveAttributeSourceObserver(IAxisAttributeSourceObserver observer)
-        {
-            _observers.Remove(observer);
         }
 
         private void NotifyObservers()

@@ -42,7 +42,6 @@ namespace NationalInstruments.InstrumentFramework
 
     public enum InstrumentPanelsTierTwoMode
     {
-        WindowMode,
         PopupMode,
         NonPopupMode,
         None,
@@ -183,19 +182,13 @@ namespace NationalInstruments.InstrumentFramework
 
     public interface ISettingsPanelViewModelAttributeBuilder : IViewModelAttributeBuilder
     {
-        IDisposable AddBlock();
-
         IDisposable AddBlock(bool showBlockSeparator, string color);
-
-        IDisposable AddSection(string title);
 
         IDisposable AddRow(SettingsPanelRowLayoutInformation layoutInformation);
 
         IDisposable AddRow(SettingsPanelRowLayoutInformation layoutInformation, ISettingsPanelGroupTierTwoInformation tierTwoInformation);
 
         void AddCustomRow(VisualFactory customVisualFactory);
-
-        void AddCustomSection(string title, VisualFactory headerVisualFactory, VisualFactory contentVisualFactory, bool isExpanded);
     }
 
     public abstract class ViewModelAttributeBuilder : IViewModelAttributeBuilder
@@ -339,7 +332,6 @@ namespace NationalInstruments.InstrumentFramework
 
     public interface IInstrumentPanelsTierTwoListItem
     {
-        string UniqueIdentifier { get; }
     }
 
     public static class InstrumentPanelsTierTwoListItemFactory

@@ -9,17 +9,7 @@ namespace NationalInstruments.InstrumentFramework.Charting
 {
     public interface IChartViewModel
     {
-        string AxisLabel { get; }
-
-        bool IsInUse { get; }
-
         bool DoesMeasurementTypeMatchAxisLabel(string measurementTypeWithUnits);
-
-        bool DoesChartContainData();
-
-        double GetLatestChartDataTimeAsDouble();
-
-        double GetEarliestChartDataTimeAsDouble();
     }
 
     public interface IChartInformation
@@ -194,25 +184,6 @@ namespace NationalInstruments.InstrumentFramework.Charting
             }
 
             NotifyAxisConfigurationsChanged();
-        }
-
-        public void UpdateAxisConfigurations(IEnumerable<AxisConfiguration> axisConfigurations)
-        {
-            var current = axisConfigurations.ToList();
-            OnRemoveAxisConfigurations(_axisConfigurationViewModels.Keys.Except(current).ToList());
-            OnAddAxisConfigurations(current);
-        }
-
-        public void FinalizeViewModel()
-        {
-            _instrumentViewModel.Instrument.RemoveAxisConfigurationObserver(this);
-            foreach (var viewModel in _axisConfigurationViewModels.Values)
-            {
-                viewModel.FinalizeViewModel();
-            }
-
-            _axisConfigurationViewModels.Clear();
-            FinalizeCompositeChartViewModel();
         }
 
         protected virtual void FinalizeCompositeChartViewModel()

@@ -26,12 +26,6 @@ namespace NationalInstruments.InstrumentFramework.Cursors
 
         ITimeDomainCursor CursorTwo { get; }
 
-        ISet<Mode> AvailableModes { get; }
-
-        NationalInstruments.Units Units { get; }
-
-        TimingInformation TimingInformation { get; }
-
         void OnChannelsAdded(IEnumerable<IChannel> addedChannels);
 
         void OnChannelsRemoved(IEnumerable<IChannel> removedChannels);

@@ -15,7 +15,6 @@ namespace NationalInstruments.InstrumentFramework.Plugins
     public enum PanelPresentation
     {
         Collapsed,
-        Small,
         Large,
         NiForm,
         Debug
@@ -75,7 +74,6 @@ namespace NationalInstruments.InstrumentFramework
 
     public interface IFinalizeViewModelObserver
     {
-        void FinalizeViewModel();
     }
 
     public interface IContextMenuProvider
@@ -162,18 +160,6 @@ namespace NationalInstruments.InstrumentFramework
         public void AddFinalizeObserver(IFinalizeViewModelObserver observer)
         {
             _finalizeObservers.Add(observer);
-        }
-
-        public virtual void FinalizeViewModel()
-        {
-            foreach (var observer in _finalizeObservers.ToList())
-            {
-                observer.FinalizeViewModel();
-            }
-
-            _finalizeObservers.Clear();
-            _attributeActionLists.Clear();
-            (Instrument as IInstrumentViewModelRegistry)?.RemoveViewModel(this);
         }
 
         public IEnumerable<IMenuItem> GetContextMenuItems()

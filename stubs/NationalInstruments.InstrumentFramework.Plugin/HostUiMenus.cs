@@ -108,11 +108,6 @@ namespace NationalInstruments.InstrumentFramework.Controls.Menu
 
     public class CreateContextMenuRoutedEventArgs : RoutedEventArgs
     {
-        public CreateContextMenuRoutedEventArgs(Point position)
-        {
-            Position = position;
-        }
-
         public Point Position { get; }
     }
 
@@ -139,11 +134,6 @@ namespace NationalInstruments.InstrumentFramework
         public ContextMenuService(Func<CreateContextMenuRoutedEventArgs, IEnumerable<IMenuItem>> createMenuItems)
         {
             _createMenuItems = createMenuItems;
-        }
-
-        public IEnumerable<IMenuItem> CreateMenuItems(CreateContextMenuRoutedEventArgs eventArgs)
-        {
-            return _createMenuItems(eventArgs);
         }
     }
 }

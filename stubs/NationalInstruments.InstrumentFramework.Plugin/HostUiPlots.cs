@@ -68,8 +68,6 @@ namespace NationalInstruments.InstrumentFramework.Controls
 
     public interface IPlotViewModel
     {
-        PlotRenderer Renderer { get; }
-
         Visibility Visibility { get; set; }
 
         string Label { get; }
@@ -112,16 +110,6 @@ namespace NationalInstruments.InstrumentFramework
 {
     public interface IPlotVisibilityItemViewModel
     {
-        string Alias { get; }
-
-        string PlotColor { get; }
-
-        IBooleanViewModelAttribute PlotVisible { get; }
-
-        bool IsPlotItemVisible { get; }
-
-        string PlotVisibilityGroupID { get; }
-
         string PlotVisibilityGroupLabel { get; }
 
         bool EnabledInPlotVisibilityList { get; set; }

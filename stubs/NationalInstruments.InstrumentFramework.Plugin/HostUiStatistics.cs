@@ -7,8 +7,6 @@ namespace NationalInstruments.InstrumentFramework
 {
     public interface IStatisticsValueSourceRangeProvider
     {
-        IAttribute RangeAttribute { get; }
-
         double Range { get; }
     }
 
@@ -24,8 +22,6 @@ namespace NationalInstruments.InstrumentFramework
 
         public IAttributeUpdateStrategy AttributeUpdateStrategy { get; }
 
-        public IAttribute RangeAttribute => _rangeAttribute;
-
         public double Range => _rangeAttribute?.CurrentValue ?? double.NaN;
     }
 
@@ -40,8 +36,6 @@ namespace NationalInstruments.InstrumentFramework
         }
 
         public IAttributeUpdateStrategy AttributeUpdateStrategy { get; }
-
-        public IAttribute RangeAttribute => _rangeAttribute;
 
         public double Range => _rangeAttribute?.CurrentValue ?? double.NaN;
     }

@@ -344,8 +344,6 @@ namespace NationalInstruments.InstrumentFramework
     public interface IBooleanViewModelAttributeFactory
     {
         IBooleanViewModelAttribute CreateBooleanViewModelAttribute(IAttributeUpdateStrategy attributeUpdater, IViewModelAttribute parent = null, string label = null, BooleanControlType controlType = BooleanControlType.CheckBox, IViewModelAttributeStrategy strategy = null);
-
-        IBooleanViewModelAttribute CreateReadOnlyBooleanViewModelAttribute(IAttributeUpdateStrategy attributeUpdater, IViewModelAttribute parent = null, string label = null);
     }
 
     public interface IEnumViewModelAttributeFactory

@@ -18,8 +18,6 @@ namespace NationalInstruments.InstrumentFramework.Plot2DControl
 
 namespace NationalInstruments.InstrumentFramework
 {
-    using NationalInstruments.InstrumentFramework.Plot2DControl;
-
     public enum StartupBehavior
     {
         Default,
@@ -93,20 +91,10 @@ namespace NationalInstruments.InstrumentFramework
 
     public interface IWorkSequencer
     {
-        void Run(Action work);
     }
 
     public sealed class WorkSequencer : IWorkSequencer
     {
-        private readonly object _lock = new object();
-
-        public void Run(Action work)
-        {
-            lock (_lock)
-            {
-                work();
-            }
-        }
     }
 
     public sealed class ValidationResult
@@ -138,7 +126,6 @@ namespace NationalInstruments.InstrumentFramework
 
     public interface IDeviceDiscoveryNotificationFilter
     {
-        bool IsDeviceOfInterest(DeviceIdentificationInformation deviceIdentificationInformation);
     }
 
     public sealed class GetUpdateBehaviorArgs
@@ -159,12 +146,6 @@ namespace NationalInstruments.InstrumentFramework
 
     public interface IDriverAttribute : IAttribute
     {
-        string Grouping { get; }
-
-        string SerializationKey { get; }
-
-        string Tag { get; }
-
         void Configure(IDriverOperations driverOperations, IChannelParameters channelParameters);
 
         void Query(IDriverOperations driverOperations, IChannelParameters channelParameters);
@@ -201,8 +182,6 @@ namespace NationalInstruments.InstrumentFramework
 
     public interface IInstrument : IAttributeUpdateStrategy, Axis.IAxisConfigurationProvider
     {
-        string InstrumentType { get; }
-
         BaseInstrumentMemento Memento { get; }
 
         IPinMapService PinMapService { get; }
@@ -216,10 +195,6 @@ namespace NationalInstruments.InstrumentFramework
         IInstrumentNotificationCollection NotificationCollection { get; }
 
         bool IsStopped { get; }
-
-        bool SupportsMultipleChannels { get; }
-
-        ViewType SupportedViewTypes { get; }
 
         void StartInstrument();
 

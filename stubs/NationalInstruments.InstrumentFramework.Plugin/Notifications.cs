@@ -34,8 +34,6 @@ namespace NationalInstruments.InstrumentFramework
     {
         NotificationIdentifier Identifier { get; }
 
-        string Title { get; }
-
         string Message { get; }
     }
 
@@ -58,8 +56,6 @@ namespace NationalInstruments.InstrumentFramework
     public interface IInstrumentNotificationCollection
     {
         NotificationType NotificationType { get; }
-
-        IEnumerable<IInstrumentNotification> Notifications { get; }
 
         void Add(IInstrumentNotification notification);
 

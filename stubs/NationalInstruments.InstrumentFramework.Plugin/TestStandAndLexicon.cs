@@ -8,11 +8,6 @@ namespace NationalInstruments.InstrumentFramework
 {
     public interface IAttributeDisplayInformation
     {
-        string Value { get; }
-
-        string Name { get; }
-
-        string Source { get; }
     }
 
     public sealed class AttributeDisplayInformation : IAttributeDisplayInformation
@@ -46,11 +41,7 @@ namespace NationalInstruments.InstrumentFramework
 
     public interface IConfigurationLexicon
     {
-        string InstrumentCategory { get; }
-
         string ActiveFunction { get; }
-
-        string GetFunction(JContainer container);
 
         void ExchangeConfiguration<T>(JContainer container, string key, IAttribute<T> attribute, bool export);
 
@@ -112,19 +103,6 @@ namespace NationalInstruments.InstrumentFramework.TestStandIntegration
 
     public interface ITestStandSessionExportInformation
     {
-        IEnumerable<IDeviceInformation> Devices { get; }
-
-        bool CanExport { get; }
-
-        string ExportErrorMessage { get; }
-
-        string SessionName { get; }
-
-        IEnumerable<string> Channels { get; }
-
-        string ChannelList { get; }
-
-        string ResourceName { get; }
     }
 
     public sealed class TestStandSessionExportInformation : ITestStandSessionExportInformation

@@ -92,10 +92,6 @@ namespace NationalInstruments.InstrumentFramework
     {
         NationalInstruments.Units BaseUnits { get; }
 
-        IEnumerable<MetricPrefix> SupportedPrefixes { get; }
-
-        MetricPrefix DefaultPrefix { get; }
-
         IUnits Duplicate();
     }
 

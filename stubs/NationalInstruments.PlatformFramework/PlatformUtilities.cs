@@ -61,11 +61,6 @@ namespace NationalInstruments
         {
             return Math.Min(maximum, Math.Max(minimum, value));
         }
-
-        public static double CoerceIntoRange(double minimum, double maximum, double value)
-        {
-            return Math.Min(maximum, Math.Max(minimum, value));
-        }
     }
 
     public static class ExceptionHelper

@@ -18,11 +18,6 @@ namespace NationalInstruments.Controls.Shell
         {
             element.SetValue(HelpSourceIdProperty, helpSourceId);
         }
-
-        public static string GetHelpSourceId(FrameworkElement element)
-        {
-            return (string)element.GetValue(HelpSourceIdProperty);
-        }
     }
 }
 

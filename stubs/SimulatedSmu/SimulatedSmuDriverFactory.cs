@@ -68,15 +68,9 @@ namespace SimulatedSmu
         }
     }
 
-    /// <summary>A channel name may not be blank, have surrounding spaces, or hold the channel-list separator or control characters.</summary>
+    /// <summary>The simulated driver's name validator, which the driver factory hands out.</summary>
     public sealed class SimulatedSmuNameValidator : INameValidator
     {
-        public bool IsValidName(string name)
-        {
-            return !string.IsNullOrWhiteSpace(name)
-                && name.Trim() == name
-                && !name.Any(character => character == ',' || char.IsControl(character));
-        }
     }
 
     /// <summary>Turns the simulated driver's errors into messages that name their origin; other exceptions pass unchanged.</summary>
