@@ -50,7 +50,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             {
                 // The same index is removed from both lists; adding to one without the other
                 // breaks this pairing.
-                var idx = _activeMeasurementViewModels.FindIndex(m => m.Equals(viewModel));
+                var idx = _activeMeasurementViewModels.IndexOf(viewModel);
                 if (idx > -1)
                 {
                     this.ChartData.RemoveAt(idx);

@@ -53,18 +53,6 @@ namespace NationalInstruments.InstrumentFramework
                 dictionary.Remove(key);
             }
         }
-
-        public static int FindIndex<T>(this IList<T> list, Func<T, bool> predicate)
-        {
-            for (int i = 0; i < list.Count; i++)
-            {
-                if (predicate(list[i]))
-                {
-                    return i;
-                }
-            }
-            return -1;
-        }
     }
 
     public static class HostValueExtensions
