@@ -306,6 +306,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             attributeActionList.Add(_outputGenerationStatus, () => OutputGenerationStatusIconStyle);
             attributeActionList.Add(_outputGenerationStatus, () => ActiveHelpIdentifierForOutputGenerationStatus);
             attributeActionList.Add(((InstrumentViewModel)instrumentViewModel).InstrumentMemento.SmuMode, () => ShouldDisplayOutputGenerationStatus);
+            attributeActionList.Add(((InstrumentViewModel)instrumentViewModel).InstrumentMemento.SmuMode, RefreshGlobalChannelStatus);
             instrumentViewModel.AddAttributeActionList(attributeActionList);
         }
         private void RefreshGlobalChannelStatus()
