@@ -120,11 +120,11 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
         
         private static void UpdateInstrumentSynchronizedStatusFromDriver(InstrumentMemento memento, IDriverOperations driverOperations)
         {
-            // In control mode the information is cleared, but the checks below still run and may
-            // set the flag again.
+            // In control mode the information is cleared and the checks below are skipped.
             if (memento.MonitorMode.CurrentValue.IsControlMode(memento.DebugStatus.CurrentValue))
             {
                 memento.HardwareSynchronizationInformation.ResetHardwareSynchronizationInformation();
+                return;
             }
 
             if (TryResetAnyInvalidTriggerConfiguration(memento, driverOperations))
