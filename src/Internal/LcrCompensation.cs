@@ -642,10 +642,10 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             // gives infinity or NaN rather than an exception.
             LcrLoadCompensationParallelCapacitance.CurrentValue = susceptance / omega;
 
-            // The dissipation factor is stored as R / X from the raw measurement, not from the
-            // admittance. Example: R = 3 and X = 4 give 0.75. When X is zero the result is
-            // infinity, or NaN when R is also zero.
-            LcrLoadCompensationDissipationFactor.CurrentValue = measuredResistance / measuredReactance;
+            // The dissipation factor is stored as -R / X from the raw measurement, which equals G / B
+            // of the admittance. Example: R = 3 and X = -4 give 0.75. When X is zero the result is
+            // infinite, or NaN when R is also zero.
+            LcrLoadCompensationDissipationFactor.CurrentValue = -measuredResistance / measuredReactance;
         }
 
         /// <summary>
