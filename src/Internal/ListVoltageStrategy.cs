@@ -41,6 +41,10 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             DurationList = (IDoubleArrayAttribute)clone.DurationList.Duplicate();
             VoltageSequenceEndBehavior = clone.VoltageSequenceEndBehavior.Duplicate();
             VoltageSequenceBeginBehavior = clone.VoltageSequenceBeginBehavior.Duplicate();
+            ListVoltageRange = clone.ListVoltageRange.Duplicate();
+            ListVoltageRangeBehavior = clone.ListVoltageRangeBehavior.Duplicate();
+            _sourceAndSampleChannel = clone._sourceAndSampleChannel;
+            _strategyForComplianceLimitSymmetryDictionary = clone._strategyForComplianceLimitSymmetryDictionary;
             SupportsStepDeltaTime = clone.SupportsStepDeltaTime;
         }
         public bool SupportsStepDeltaTime { get; }
