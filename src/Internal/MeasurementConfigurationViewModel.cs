@@ -90,8 +90,8 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
         }
 
         /// <summary>
-        /// The lists stay in the collection after removal, so a later register call adds new lists
-        /// on top of them.
+        /// The lists are cleared from the collection after removal, so a later register call starts
+        /// with only the new lists.
         /// </summary>
         public void UnregisterAttributeNotificationLists()
         {
@@ -99,6 +99,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             {
                 _instrumentViewModel.RemoveAttributeActionList(attributeNotificationList);
             }
+            _attributeActionLists.Clear();
         }
     }
 }
