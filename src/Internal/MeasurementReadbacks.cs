@@ -205,10 +205,10 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             // resolution.  We reuse the helpIdentifier that already exists for these displays.
             switch (measurementType)
             {
-                // Inductance readbacks show 6 significant digits rather than 8 fixed-point places,
+                // SMU voltage and current readbacks show 6 significant digits rather than 8 fixed-point places,
                 // and update with Synchronous instead of SynchronousActivity.
-                case MeasurementType.LcrSeriesInductance:
-                case MeasurementType.LcrParallelInductance:
+                case MeasurementType.SmuVoltage:
+                case MeasurementType.SmuCurrent:
                     formattingMode = DoubleFormattingMode.UseSignificantDigits;
                     precision = 6;
                     updateBehavior = UpdateBehavior.Synchronous;
