@@ -72,7 +72,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             // range is unbounded to accept any measured magnitude.
             Value = AttributeFactory.CreateDoubleAttribute(
                 AttributeAccessBehavior.AlwaysReadOnly,
-                UpdateBehavior.WhenRunEngineIsInactive,
+                UpdateBehavior.WhenTaskGeneratesResults,
                 new HelpSource(HelpIdentifier),
                 double.NegativeInfinity,
                 double.PositiveInfinity,
