@@ -186,7 +186,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
                     // Pulling from the front of the right grid keeps steps in order across both
                     // grids.
                     if (SweepPlotLegendItemsForRightDataGrid.Count > 0 &&
-                        SweepPlotLegendItemsForLeftDataGrid.Count <= SweepPlotLegendItemsForRightDataGrid.Count)
+                        SweepPlotLegendItemsForLeftDataGrid.Count < _thresholdForTwoColumn)
                     {
                         // Remove the first item in the right data grid and add it to the end of the left data grid
                         var firstRightDataGridItem = SweepPlotLegendItemsForRightDataGrid[0];
