@@ -156,11 +156,11 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
                 AttributeDisplayInformationFactory.CreateAttributeDisplayInformation(Memento.PowerLineFrequency.CurrentValueAsString, Strings.PowerLineFrequency),
                 AttributeDisplayInformationFactory.CreateAttributeDisplayInformation(Memento.EnableOverranging.CurrentValueAsString, Strings.Overranging)
             };
-            // The result of this call is not added to sessionAttributes, so the returned list
-            // holds only the three attributes above.
+            // In waveform acquisition mode the waveform setting attributes follow the three
+            // attributes above.
             if (Memento.SmuMode.CurrentValue == SmuMode.WaveformAcquisition)
             {
-                Memento.WaveformSettings.CollectMementoAttributesForTestStandExport();
+                sessionAttributes.AddRange(Memento.WaveformSettings.CollectMementoAttributesForTestStandExport());
             }
 
             return sessionAttributes;
