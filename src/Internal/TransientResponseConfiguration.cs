@@ -295,8 +295,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
 
         /// <summary>
         /// Keeps the fixed order Normal, Slow, Fast, Custom and drops Custom when custom is not
-        /// supported; the result is empty when the supported list is non-empty but holds none of
-        /// these four.
+        /// supported; the result falls back to Normal alone when none of these four remain.
         /// </summary>
         private IDictionary<Vps.TransientResponseMode, string> GetFilteredTransientResponseModes(IEnumerable<Vps.TransientResponseMode> supportedTransientResponses)
         {
@@ -324,6 +323,11 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
                 {
                     filteredTransientResponseModes.Add(transientResponseMode.Key, transientResponseMode.Value);
                 }
+            }
+
+            if (filteredTransientResponseModes.Count == 0)
+            {
+                filteredTransientResponseModes.Add(Vps.TransientResponseMode.Normal, Vps.Resources.Strings.Normal);
             }
 
             return filteredTransientResponseModes;
