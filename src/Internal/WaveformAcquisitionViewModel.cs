@@ -374,10 +374,11 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
       {
          var (xPercent, yPercent) = CursorCollectionViewModel.PointOfRightClickAsPercentagesRelativeToSourceVisual(contextMenuRoutedEventArgs);
 
-         // The same horizontal conversion is used for both percentages, so yPercent is also mapped
-         // through the time axis.
+         // xPercent is mapped through the time axis, yPercent through the vertical axis of the graph
+         // that owns the cursors.
+         var verticalAxisConfiguration = cursorCollectionViewModel == VoltageCursorCollectionViewModel ? VoltageAxisConfigurationViewModel : AmperageAxisConfigurationViewModel;
          double xValue = GetTargetPosition(xPercent);
-         double yValue = GetTargetPosition(yPercent);
+         double yValue = verticalAxisConfiguration.Range.GetRangeValueAtFraction(yPercent);
 
          cursorCollectionViewModel.PlaceCursors(cursorViewModel, xValue, yValue, channelString);
       }
