@@ -49,16 +49,16 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             }
         }
 
-        /// <summary>
-        /// Only the list and behavior attributes and the delta-time flag are copied here. The
-        /// remaining members are not assigned by this constructor.
-        /// </summary>
         public ListCurrentStrategy(ListCurrentStrategy clone)
         {
             AmperageList = (IDoubleArrayAttribute)clone.AmperageList.Duplicate();
             DurationList = (IDoubleArrayAttribute)clone.DurationList.Duplicate();
             AmperageSequenceBeginBehavior = clone.AmperageSequenceBeginBehavior.Duplicate();
             AmperageSequenceEndBehavior = clone.AmperageSequenceEndBehavior.Duplicate();
+            ListAmperageRange = clone.ListAmperageRange.Duplicate();
+            ListAmperageRangeBehavior = clone.ListAmperageRangeBehavior.Duplicate();
+            _sourceAndSampleChannel = clone._sourceAndSampleChannel;
+            _strategyForComplianceLimitSymmetryDictionary = clone._strategyForComplianceLimitSymmetryDictionary;
             SupportsStepDeltaTime = clone.SupportsStepDeltaTime;
         }
 
