@@ -324,7 +324,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             {
                 // Filtered-out channels still receive NaN values, so that stale readings and
                 // statistics do not linger.
-                bool acquireMeasurement = false; // Return false because the channel has not been read (in fact, the hw has not been touched).
+                bool isReadbackValueObsolete = false; // The NaN dummy below counts as current; the channel has not been read (in fact, the hw has not been touched).
 
                 IMeasurement smuMeasurement;
                 if (channel.OperatingMode.CurrentValue.IsLcrMode())
@@ -363,7 +363,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
                 // channel are updated together.
                 lock (instrumentMemento)
                 {
-                    channel.UpdateChannelMeasurementValues(smuMeasurement, acquireMeasurement);
+                    channel.UpdateChannelMeasurementValues(smuMeasurement, isReadbackValueObsolete);
 
                     // We need this call to update statistics even in this case so that statistics computation stops
                     // even if the measurement data is filtered out based on the "filter" selected by the user.
@@ -496,17 +496,17 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
         private bool TryReadChannelAndUpdateMeasurements(IInstrumentMemento instrumentMemento, IDriverOperations driverOperations, OperatingMode operatingMode, SourceAndSampleChannel channel)
         {
             // A failed read leaves the channel values untouched and counts as no measurement.
-            if (!driverOperations.Read(channel.Source.CurrentValue, operatingMode, out IMeasurement measurement, out bool acquireMeasurement))
+            if (!driverOperations.Read(channel.Source.CurrentValue, operatingMode, out IMeasurement measurement, out bool isReadbackValueObsolete))
             {
                 return false;
             }
 
             lock (instrumentMemento)
             {
-                channel.UpdateChannelMeasurementValues(measurement, acquireMeasurement);
-                // While a measurement is still being acquired, statistics and formatting are
-                // skipped, and the channel does not count toward the measurement status.
-                if (acquireMeasurement)
+                channel.UpdateChannelMeasurementValues(measurement, isReadbackValueObsolete);
+                // For an obsolete readback, statistics and formatting are skipped, and the channel
+                // does not count toward the measurement status.
+                if (isReadbackValueObsolete)
                 {
                     return false;
                 }
