@@ -36,10 +36,10 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             // Height of one row: control height plus top and bottom margin. For example, with a
             // control height of 20 and margins of 5 each, a row is 30, so 4 measurements give a
             // height of 120.
-            double totalMargin = MeasurementsConfigurationView.DefaultControlMargin.Top +
+            double rowHeight = MeasurementsConfigurationView.DefaultControlMargin.Top +
                                  MeasurementsConfigurationView.DefaultControlMargin.Bottom +
                                  (double)InstrumentPanelsResources.Instance["ControlHeight"];
-            MeasurementsHeight = totalMargin * MeasurementConfigurationViewModels.Count;
+            MeasurementsHeight = rowHeight * MeasurementConfigurationViewModels.Count;
 
             _instrumentViewModel = instrumentViewModel;
             // Mirrors the channel's obsolete-readback flag as a read-only view model attribute, so

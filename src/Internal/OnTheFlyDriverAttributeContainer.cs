@@ -75,9 +75,9 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             lock (instrumentMemento)
             {
                 MasterAttribute.Query(driverOperations, channelParameters);
-                foreach (IDriverAttribute dependentAttributes in DependantAttributes)
+                foreach (IDriverAttribute dependentAttribute in DependantAttributes)
                 {
-                    dependentAttributes.Query(driverOperations, channelParameters);
+                    dependentAttribute.Query(driverOperations, channelParameters);
                 }
             }
         }

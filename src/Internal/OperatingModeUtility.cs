@@ -64,14 +64,14 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             var sequenceStepDeltaTimeRange = deviceCapabilities.SequenceStepDeltaTimeRange(sourceAndSampleChannel.SourceIdInfo);
             // Without a reported step time range the list has no real bounds, so it falls back to
             // the full double range and is made always read-only below.
-            var step = sequenceStepDeltaTimeRange?.Minimum ?? double.MinValue;
+            var minimum = sequenceStepDeltaTimeRange?.Minimum ?? double.MinValue;
             var maximum = sequenceStepDeltaTimeRange?.Maximum ?? double.MaxValue;
 
             return AttributeFactory.CreateDoubleArrayAttribute(
                 sequenceStepDeltaTimeRange == null ? AttributeAccessBehavior.AlwaysReadOnly : AttributeAccessBehavior.MonitorModeReadOnly,
                 UpdateBehavior.Immediate,
                 new HelpSource("Vps.Channel.DurationList"),
-                step,
+                minimum,
                 maximum,
                 OperatingModeUtility.GetDefaultValuesForDurationList(),
                 myDoubleFormatter,

@@ -202,8 +202,8 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
 
             // The symmetry read from the device, not the channel's current setting, picks the
             // limit strategy used to query, since the two can differ until the batch runs.
-            var complianceLimitSymmetryStrategy = _sourceAndSampleChannel.QueryComplianceLimitSymmetry(driverOperations, batchedAttributeSetter);
-            _strategyForComplianceLimitSymmetryDictionary[complianceLimitSymmetryStrategy].Query(driverOperations, batchedAttributeSetter);
+            var complianceLimitSymmetry = _sourceAndSampleChannel.QueryComplianceLimitSymmetry(driverOperations, batchedAttributeSetter);
+            _strategyForComplianceLimitSymmetryDictionary[complianceLimitSymmetry].Query(driverOperations, batchedAttributeSetter);
 
             var mergedChannels = driverOperations.QueryMergedChannels(_sourceAndSampleChannel.Source.CurrentValue);
             driverOperations.QueryPulseAmperageLevels(sourceId, out var pulseBiasAmperageLevel, out var pulseAmperageLevel, out var pulseAmperageLevelRange);

@@ -138,17 +138,17 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             _viewModelAttributeActionLists.AddRange(VoltageReadbackValue.CreateViewModelAttributeActionLists());
             _viewModelAttributeActionLists.AddRange(PowerMeasurementValue.CreateViewModelAttributeActionLists());
 
-            var attributeActionLists = AttributeActionListFactory.CreateViewModelAttributeActionList(NotifyPropertyChanged);
+            var attributeActionList = AttributeActionListFactory.CreateViewModelAttributeActionList(NotifyPropertyChanged);
 
             // Operating-mode changes update compliance only while paused or stopped; compliance,
             // readback-obsolete and run-state changes force an update.
-            attributeActionLists.Add(_channel.OperatingMode, () => UpdateInCompliance());
-            attributeActionLists.Add(_channel.InCompliance, () => UpdateInCompliance(forceUpdateCompliance: true));
+            attributeActionList.Add(_channel.OperatingMode, () => UpdateInCompliance());
+            attributeActionList.Add(_channel.InCompliance, () => UpdateInCompliance(forceUpdateCompliance: true));
             // Re-reads the property so the obsolete flag's binding is refreshed.
-            attributeActionLists.Add(_channel.IsReadbackValueObsolete, () => IsReadbackValueObsolete);
-            attributeActionLists.Add(_instrumentViewModel.InstrumentMemento.RunStopContent, () => UpdateInCompliance(forceUpdateCompliance: true));
+            attributeActionList.Add(_channel.IsReadbackValueObsolete, () => IsReadbackValueObsolete);
+            attributeActionList.Add(_instrumentViewModel.InstrumentMemento.RunStopContent, () => UpdateInCompliance(forceUpdateCompliance: true));
 
-            _viewModelAttributeActionLists.Add(attributeActionLists);
+            _viewModelAttributeActionLists.Add(attributeActionList);
         }
 
         private void RegisterAttributeNotificationLists()

@@ -124,9 +124,9 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
 
             // Lists are added to the instrument view model only after all are collected, so
             // UnregisterAttributeActionLists removes exactly the same set.
-            foreach (var viewModelAttributeActionList1 in _viewModelAttributeActionLists)
+            foreach (var attributeActionList in _viewModelAttributeActionLists)
             {
-                _instrumentViewModel.AddAttributeActionList(viewModelAttributeActionList1);
+                _instrumentViewModel.AddAttributeActionList(attributeActionList);
             }
         }
 

@@ -34,19 +34,19 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
         public override void UpdateConfiguration(IInstrumentMemento instrumentMemento, IDriverOperations driverOperations, IUpdateInformation updateInformation, SessionType preferredSessionType)
         {
             SweepChannel sweepChannel = GetInnerChannel(instrumentMemento);
-            InstrumentMemento instrumentMemento1 = (InstrumentMemento)instrumentMemento;
+            InstrumentMemento instrumentMementoImpl = (InstrumentMemento)instrumentMemento;
 
             // Sessions are validated before update behavior and source identification change, and
             // before any new session is created.
             driverOperations.ValidateExistingSessions();
-            ModifyUpdateBehaviorForAttributes(instrumentMemento1);
+            ModifyUpdateBehaviorForAttributes(instrumentMementoImpl);
 
             // Source identification is refreshed before the session is created, since SourceIdInfo
             // is passed to the session calls below.
             sweepChannel.UpdateSourceIdentificationInformation(false);
-            instrumentMemento1.SnapshotPinMapChannelGroupConfiguration();
+            instrumentMementoImpl.SnapshotPinMapChannelGroupConfiguration();
 
-            if (instrumentMemento1.ShouldCreateLegacySessions())
+            if (instrumentMementoImpl.ShouldCreateLegacySessions())
             {
                 driverOperations.CreateSessionForChannel(sweepChannel.SourceIdInfo, preferredSessionType);
             }
@@ -56,7 +56,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             }
 
             UpdateSweepConfiguration(sweepChannel, driverOperations, updateInformation, preferredSessionType);
-            UpdateAxisConfigurations(instrumentMemento1, updateInformation);
+            UpdateAxisConfigurations(instrumentMementoImpl, updateInformation);
 
             // Set only after the sweep and axis configuration complete; an exception above leaves
             // it unchanged.

@@ -119,9 +119,8 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             }
             else
             {
-                var sourceAmssurement = measurement as SmuMeasurement;
-                VoltageMeasurementConfiguration.ChartCollection.Append(smuSourceModelMeasurement.TimeStamp, sourceAmssurement.Voltage);
-                AmperageMeasurementConfiguration.ChartCollection.Append(smuSourceModelMeasurement.TimeStamp, sourceAmssurement.Amperage);
+                VoltageMeasurementConfiguration.ChartCollection.Append(smuSourceModelMeasurement.TimeStamp, smuSourceModelMeasurement.Voltage);
+                AmperageMeasurementConfiguration.ChartCollection.Append(smuSourceModelMeasurement.TimeStamp, smuSourceModelMeasurement.Amperage);
                 // Uses the filtered InCompliance readback, not the raw measurement flag. This
                 // relies on UpdateReadbackValues having run first for the same measurement.
                 Compliance.ChartCollectionAttribute.Append(smuSourceModelMeasurement.TimeStamp, _sourceAndSampleChannel.InCompliance.CurrentValue);
