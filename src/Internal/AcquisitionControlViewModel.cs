@@ -228,9 +228,9 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             viewModelAttributeActionList.Add(_instrumentViewModel.InstrumentMemento.SmuMode, UpdateSmuModeChoices);
             viewModelAttributeActionList.Add(_instrumentViewModel.InstrumentMemento.SmuMode, RequeryCommandsInWaveformMode);
             _viewModelAttributeActionLists.Add(viewModelAttributeActionList);
-            foreach (IViewModelAttributeActionList viewModelAttributeActionList2 in _viewModelAttributeActionLists)
+            foreach (IViewModelAttributeActionList attributeActionList in _viewModelAttributeActionLists)
             {
-                ((BaseInstrumentViewModel)_instrumentViewModel).AddAttributeActionList(viewModelAttributeActionList2);
+                ((BaseInstrumentViewModel)_instrumentViewModel).AddAttributeActionList(attributeActionList);
             }
         }
 
@@ -246,8 +246,8 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             SmuMode currentValue = instrumentMemento.SmuMode.CurrentValue;
             // Only SourceAndSampleChannel instances are checked; channels of other types never
             // count as LCR.
-            bool flag = instrumentMemento.Channels.OfType<SourceAndSampleChannel>().Any((SourceAndSampleChannel channel) => channel.OperatingMode.CurrentValue == OperatingMode.LCR);
-            return currentValue == SmuMode.WaveformAcquisition && flag;
+            bool anyChannelInLcrMode = instrumentMemento.Channels.OfType<SourceAndSampleChannel>().Any((SourceAndSampleChannel channel) => channel.OperatingMode.CurrentValue == OperatingMode.LCR);
+            return currentValue == SmuMode.WaveformAcquisition && anyChannelInLcrMode;
         }
 
         private void OnCanExecuteRunCommandChanged(object sender, EventArgs e)

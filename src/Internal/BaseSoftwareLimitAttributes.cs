@@ -79,8 +79,8 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             SoftwareLimitsEnabled.CurrentValue = false;
 
             var monitorMode = instrumentMemento.MonitorMode.CurrentValue;
-            var proxyDebug = instrumentMemento.DebugStatus.CurrentValue;
-            var isControlMode = monitorMode.IsControlMode(proxyDebug);
+            var debugStatus = instrumentMemento.DebugStatus.CurrentValue;
+            var isControlMode = monitorMode.IsControlMode(debugStatus);
 
             // Outside control mode the limit values and ranges stay as they are; only the enable
             // flag is reset.

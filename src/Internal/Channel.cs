@@ -868,13 +868,13 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             // auto range spans the lowest minimum to the highest maximum of all ranges, and
             // likewise for the overrange bounds. It takes its type and units from the first entry.
             var supportedRangeList = ranges.ToList();
-            var optimization = supportedRangeList.First().RangeType;
-            var minimumRangeMinimum = supportedRangeList.Select(range => range.Minimum).MinOrDefault(0);
-            var minimumRangeMaximum = supportedRangeList.Select(range => range.Maximum).MaxOrDefault(0);
-            var pulseMinimumRangeMinimum = supportedRangeList.Select(range => range.MinimumOverRange).MinOrDefault(0);
-            var pulseMinimumRangeMaximum = supportedRangeList.Select(range => range.MaximumOverRange).MaxOrDefault(0);
+            var rangeType = supportedRangeList.First().RangeType;
+            var minimum = supportedRangeList.Select(range => range.Minimum).MinOrDefault(0);
+            var maximum = supportedRangeList.Select(range => range.Maximum).MaxOrDefault(0);
+            var minimumOverRange = supportedRangeList.Select(range => range.MinimumOverRange).MinOrDefault(0);
+            var maximumOverRange = supportedRangeList.Select(range => range.MaximumOverRange).MaxOrDefault(0);
             var unit = supportedRangeList.First().Units;
-            return RangeFactory.CreateRange(minimumRangeMinimum, minimumRangeMaximum, unit, global::NationalInstruments.InstrumentFramework.Resources.Strings.Auto, pulseMinimumRangeMinimum, pulseMinimumRangeMaximum, pulsingOnly: false, gangingConfiguration: MergedChannels.CurrentValue.ToGangingConfiguration(), constantOutputModeOnly: false, supportsOutputOverranging: supportedRangeList.Any(range => range.SupportsOutputOverranging), rangeType: optimization, autoRange: true);
+            return RangeFactory.CreateRange(minimum, maximum, unit, global::NationalInstruments.InstrumentFramework.Resources.Strings.Auto, minimumOverRange, maximumOverRange, pulsingOnly: false, gangingConfiguration: MergedChannels.CurrentValue.ToGangingConfiguration(), constantOutputModeOnly: false, supportsOutputOverranging: supportedRangeList.Any(range => range.SupportsOutputOverranging), rangeType: rangeType, autoRange: true);
         }
 
         /// <summary>
@@ -1023,7 +1023,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             // frequency changed (the value is then kept rather than rescaled), or the unit is
             // unchanged. Only a real unit change with the same line frequency triggers the
             // multiply or divide below.
-            var isPreviousApertureTimeUnitSetOrPowerLineFrequencyChanged = PreviousApertureTimeUnit == global::NationalInstruments.InstrumentFramework.Vps.ApertureTimeUnit.None || isPowerLineFrequencyChanged || !isTimeUnitChanged;
+            var keepApertureTimeValue = PreviousApertureTimeUnit == global::NationalInstruments.InstrumentFramework.Vps.ApertureTimeUnit.None || isPowerLineFrequencyChanged || !isTimeUnitChanged;
 
             if (ApertureTimeUnit.CurrentValue == global::NationalInstruments.InstrumentFramework.Vps.ApertureTimeUnit.PowerLineCycles)
             {
@@ -1032,7 +1032,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
                 // for example, 0.02 s at 50 Hz becomes 1 PLC. If the previous unit was None, the
                 // line frequency changed, or the unit did not change, the current value is kept as
                 // it is.
-                var newValue = isPreviousApertureTimeUnitSetOrPowerLineFrequencyChanged ? ApertureTime.CurrentValue : (int)PowerLineFrequency.CurrentValue * ApertureTime.CurrentValue;
+                var newValue = keepApertureTimeValue ? ApertureTime.CurrentValue : (int)PowerLineFrequency.CurrentValue * ApertureTime.CurrentValue;
                 var minRange = (int)PowerLineFrequency.CurrentValue * apertureRange.Minimum;
                 var maxRange = (int)PowerLineFrequency.CurrentValue * apertureRange.Maximum;
                 ApertureTime.UpdateRangeAndValue(newValue, minRange, maxRange, UnitsFactory.CreateMetricUnits(Units.Hertz, new List<MetricPrefix> { MetricPrefix.Micro }));
@@ -1044,7 +1044,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
                 // cycles to seconds, the value is divided by the line frequency; for example, 2
                 // PLC at 60 Hz becomes about 0.0333 s. The integer cast of the frequency enum is
                 // its value in hertz.
-                var newValue = isPreviousApertureTimeUnitSetOrPowerLineFrequencyChanged ? ApertureTime.CurrentValue : ApertureTime.CurrentValue / (int)PowerLineFrequency.CurrentValue;
+                var newValue = keepApertureTimeValue ? ApertureTime.CurrentValue : ApertureTime.CurrentValue / (int)PowerLineFrequency.CurrentValue;
                 ApertureTime.UpdateRangeAndValue(newValue, apertureRange.Minimum, apertureRange.Maximum, UnitsFactory.CreateMetricUnits(Units.Seconds, new List<MetricPrefix> { MetricPrefix.Pico, MetricPrefix.Nano, MetricPrefix.Micro, MetricPrefix.Milli }));
             }
         }
@@ -1082,14 +1082,14 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
 
             // Same rule as the main aperture time: keep the value unless the unit changed while
             // the line frequency stayed the same.
-            var isPreviousApertureTimeUnitSetOrPowerLineFrequencyChanged = PreviousAutorangeApertureTimeUnit == global::NationalInstruments.InstrumentFramework.Vps.ApertureTimeUnit.None || isPowerLineFrequencyChanged || !isTimeUnitChanged;
+            var keepApertureTimeValue = PreviousAutorangeApertureTimeUnit == global::NationalInstruments.InstrumentFramework.Vps.ApertureTimeUnit.None || isPowerLineFrequencyChanged || !isTimeUnitChanged;
 
             if (AutorangeMinimumApertureTimeUnit.CurrentValue == global::NationalInstruments.InstrumentFramework.Vps.ApertureTimeUnit.PowerLineCycles)
             {
                 // This mirrors the main aperture conversion. Seconds are multiplied by the line
                 // frequency to get PLC only when the unit really changed; for example, 0.01 s at
                 // 50 Hz becomes 0.5 PLC.
-                var newValue = isPreviousApertureTimeUnitSetOrPowerLineFrequencyChanged ? AutorangeMinimumApertureTime.CurrentValue : (int)PowerLineFrequency.CurrentValue * AutorangeMinimumApertureTime.CurrentValue;
+                var newValue = keepApertureTimeValue ? AutorangeMinimumApertureTime.CurrentValue : (int)PowerLineFrequency.CurrentValue * AutorangeMinimumApertureTime.CurrentValue;
                 var minRange = (int)PowerLineFrequency.CurrentValue * apertureRange.Minimum;
                 var maxRange = 1D;
                 AutorangeMinimumApertureTime.UpdateRangeAndValue(newValue, minRange, maxRange, UnitsFactory.CreateMetricUnits(Units.Hertz, new List<MetricPrefix> { MetricPrefix.Micro }));
@@ -1100,7 +1100,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
                 // PLC are divided by the line frequency to get seconds only when the unit really
                 // changed. The upper bound is one line cycle in seconds, 1/60 ≈ 16.7 ms at 60 Hz,
                 // which matches the 1 PLC maximum used for the PLC unit.
-                var newValue = isPreviousApertureTimeUnitSetOrPowerLineFrequencyChanged ? AutorangeMinimumApertureTime.CurrentValue : AutorangeMinimumApertureTime.CurrentValue / (int)PowerLineFrequency.CurrentValue;
+                var newValue = keepApertureTimeValue ? AutorangeMinimumApertureTime.CurrentValue : AutorangeMinimumApertureTime.CurrentValue / (int)PowerLineFrequency.CurrentValue;
                 AutorangeMinimumApertureTime.UpdateRangeAndValue(newValue, apertureRange.Minimum, 1 / (double)PowerLineFrequency.CurrentValue, UnitsFactory.CreateMetricUnits(Units.Seconds, new List<MetricPrefix> { MetricPrefix.Pico, MetricPrefix.Nano, MetricPrefix.Micro, MetricPrefix.Milli }));
             }
         }
@@ -1246,8 +1246,8 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
         /// </returns>
         internal (double, double) QueryOpenCompensationMeasurementValues(IDriverOperations driverOperations, string sourceName, bool openCompensationEnabled, string openCompensationLastPerformedDate)
         {
-            double resistanceMs = double.NaN;
-            double reactanceMs = double.NaN;
+            double conductance = double.NaN;
+            double susceptance = double.NaN;
             var instrumentMemento = (InstrumentMemento)ChannelCollection;
             // The query is skipped when compensation has never been performed, or in monitor mode,
             // where the driver configuration must not be changed. NaN is then returned for both
@@ -1260,7 +1260,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
                     // finally block restores the caller's enable state whether or not the read
                     // succeeds.
                     driverOperations.ConfigureOpenCompensationEnabled(sourceName, true);
-                    (resistanceMs, reactanceMs) = driverOperations.QueryOpenCompensationData(sourceName);
+                    (conductance, susceptance) = driverOperations.QueryOpenCompensationData(sourceName);
                 }
                 catch (Exception e) when (ExceptionHelper.ShouldExceptionBeCaught(e))
                 {
@@ -1273,7 +1273,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
                 }
             }
 
-            return (resistanceMs, reactanceMs);
+            return (conductance, susceptance);
         }
 
         /// <summary>

@@ -104,9 +104,9 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
         {
             // Each statistics view model drops its own registrations before this channel's list is
             // removed from the aggregator.
-            foreach (var measurementTypeViewModelPair in _statisticsViewModelForMeasurementType.Values)
+            foreach (var statisticsViewModel in _statisticsViewModelForMeasurementType.Values)
             {
-                measurementTypeViewModelPair.UnregisterAttributeActionLists();
+                statisticsViewModel.UnregisterAttributeActionLists();
             }
 
             ((IViewModelAttributeActionAggregator)_instrumentViewModel).RemoveAttributeActionList(_attributeActionList);

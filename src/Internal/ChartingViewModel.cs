@@ -45,14 +45,14 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
         {
             // Only the first active measurement's chart collection is checked on each channel. A
             // channel with no active measurements is skipped.
-            bool HasAnyChartCollectionAttributeChanged(IReadOnlyCollection<IAttribute> i, InstrumentMemento o)
+            bool HasAnyChartCollectionAttributeChanged(IReadOnlyCollection<IAttribute> changedAttributes, InstrumentMemento instrumentMemento)
             {
-                foreach (var channel in o.Channels.OfType<SourceAndSampleChannel>())
+                foreach (var channel in instrumentMemento.Channels.OfType<SourceAndSampleChannel>())
                 {
                     var chartCollectionAttribute = channel.ActiveMeasurements
                                                     .Select(m => m.ChartCollection)
                                                     .FirstOrDefault();
-                    if (chartCollectionAttribute != null && i.Contains(chartCollectionAttribute))
+                    if (chartCollectionAttribute != null && changedAttributes.Contains(chartCollectionAttribute))
                     {
                         return true;
                     }

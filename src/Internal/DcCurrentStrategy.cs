@@ -319,9 +319,9 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
         public void UpdateSetPointsBasedOnRange(ISourceCapabilities sourceCapabilities)
         {
             var supportedAmperageLevelRanges = _sourceAndSampleChannel.GetSupportedRanges(sourceCapabilities.AmperageLevelRanges.Cast<Range>(), false).ToList();
-            var currentValue = _sourceAndSampleChannel.AmperageLevelAutorange.CurrentValue ? _sourceAndSampleChannel.CreateAutorange(supportedAmperageLevelRanges) : _sourceAndSampleChannel.GetSelectedRangeForAttribute(supportedAmperageLevelRanges, _sourceAndSampleChannel.AmperageLevelRange);
+            var selectedRange = _sourceAndSampleChannel.AmperageLevelAutorange.CurrentValue ? _sourceAndSampleChannel.CreateAutorange(supportedAmperageLevelRanges) : _sourceAndSampleChannel.GetSelectedRangeForAttribute(supportedAmperageLevelRanges, _sourceAndSampleChannel.AmperageLevelRange);
             AmperageLevelSoftwareLimitAttributes.UpdateSoftwareLimitsBasedOnOverranging(supportedAmperageLevelRanges, _sourceAndSampleChannel.EnableOverranging.CurrentValue);
-            var amperageRange = AmperageLevelSoftwareLimitAttributes.SoftwareLimitsEnabled.CurrentValue ? AmperageLevelSoftwareLimitAttributes.GetRangeForSetpointAttribute((Range)currentValue, _sourceAndSampleChannel.EnableOverranging.CurrentValue) : currentValue;
+            var amperageRange = AmperageLevelSoftwareLimitAttributes.SoftwareLimitsEnabled.CurrentValue ? AmperageLevelSoftwareLimitAttributes.GetRangeForSetpointAttribute((Range)selectedRange, _sourceAndSampleChannel.EnableOverranging.CurrentValue) : selectedRange;
             // Clamping of the level is enabled only under software limits or autorange. A manually
             // selected range bounds the level on its own.
             var enableUpdateRange = AmperageLevelSoftwareLimitAttributes.SoftwareLimitsEnabled.CurrentValue || _sourceAndSampleChannel.AmperageLevelAutorange.CurrentValue;

@@ -59,9 +59,9 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
 
         public override void BuildSmuMeasurementAutorangeSettings(TierTwoViewModelAttributeBuilder builder, ChannelViewModel channelViewModel)
         {
-            // The minimum current range row is included only in waveform acquisition mode.
-            var includeMinimumCurrentRange = SourceAndSampleChannel.SmuMode.CurrentValue == SmuMode.WaveformAcquisition;
-            channelViewModel.AddSmuMeasurementAutorangeAttributes(builder, SourceAndSampleChannel, OperatingMode.ConstantVoltage, includeMinimumCurrentRange);
+            // The whole autorange group is left out in waveform acquisition mode.
+            var isWaveformAcquisitionMode = SourceAndSampleChannel.SmuMode.CurrentValue == SmuMode.WaveformAcquisition;
+            channelViewModel.AddSmuMeasurementAutorangeAttributes(builder, SourceAndSampleChannel, OperatingMode.ConstantVoltage, isWaveformAcquisitionMode);
         }
 
         public override void UnregisterAttributeNotificationLists()
