@@ -94,7 +94,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
                 // the write through whenever the value really differs.
                 if (_instrumentViewModel.InstrumentMemento.SmuMode.CurrentValue != value)
                 {
-                    ((BaseInstrumentViewModel)_instrumentViewModel).Instrument.UpdateHardwareWithAction(new UpdateAction(() => _instrumentViewModel.InstrumentMemento.SmuMode.CurrentValue = value, UpdateBehavior.UpdateAlways));
+                    _instrumentViewModel.Instrument.UpdateHardwareWithAction(new UpdateAction(() => _instrumentViewModel.InstrumentMemento.SmuMode.CurrentValue = value, UpdateBehavior.UpdateAlways));
                 }
             }
         }
@@ -110,7 +110,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             _smuModeChoiceCommandParameter = new ChoiceCommandParameter();
             _viewModelAttributeActionLists = new System.Collections.Generic.List<IViewModelAttributeActionList>();
             _instrumentViewModel = (InstrumentViewModel)instrumentViewModel;
-            ((BaseInstrumentViewModel)_instrumentViewModel).AddFinalizeObserver(this);
+            _instrumentViewModel.AddFinalizeObserver(this);
             RunStopCommand = new RelayCommand(RunStopCommandHandler, CanExecuteRunCommand);
             RunOnceCommand = new RelayCommand(RunOnceCommandHandler, CanExecuteRunCommand);
             _runStopContent = _instrumentViewModel.InstrumentMemento.RunStopContent.CurrentValueAsString;
@@ -120,9 +120,9 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             // choices and requery commands from the start.
             RegisterAttributeActionLists();
             ShellRelayCommand shellRelayCommand = new ShellRelayCommand(OnSelection);
-            ((RelayCommandEx)shellRelayCommand).UIType = "choice";
-            ((RelayCommandEx)shellRelayCommand).UniqueId = "SmuModeChoiceCommand";
-            ((RelayCommandEx)shellRelayCommand).LabelTitle = ((IAttribute)_instrumentViewModel.InstrumentMemento.SmuMode).HelpSource.Identifier;
+            shellRelayCommand.UIType = "choice";
+            shellRelayCommand.UniqueId = "SmuModeChoiceCommand";
+            shellRelayCommand.LabelTitle = _instrumentViewModel.InstrumentMemento.SmuMode.HelpSource.Identifier;
             SmuModeChoiceCommand = shellRelayCommand;
             // Fills the choices list once at construction; later refreshes come from the attribute
             // action list.
@@ -230,7 +230,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             _viewModelAttributeActionLists.Add(viewModelAttributeActionList);
             foreach (IViewModelAttributeActionList attributeActionList in _viewModelAttributeActionLists)
             {
-                ((BaseInstrumentViewModel)_instrumentViewModel).AddAttributeActionList(attributeActionList);
+                _instrumentViewModel.AddAttributeActionList(attributeActionList);
             }
         }
 

@@ -86,12 +86,12 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             // flag is reset.
             if (isControlMode)
             {
-                ((DoubleCoercibleAttribute)SoftwareLimitLow).UpdateRangeAndValue(
+                SoftwareLimitLow.UpdateRangeAndValue(
                     softwareLimitMinimum,
                     softwareLimitMinimum,
                     softwareLimitMaximum,
                     SoftwareLimitLow.Units.Duplicate());
-                ((DoubleCoercibleAttribute)SoftwareLimitHigh).UpdateRangeAndValue(
+                SoftwareLimitHigh.UpdateRangeAndValue(
                     softwareLimitMaximum,
                     softwareLimitMinimum,
                     softwareLimitMaximum,

@@ -38,7 +38,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             RangesToFilterOut = new List<Range>();
 
             // init source capabilities
-            SourceCapabilities = (ISourceCapabilities)((global::NationalInstruments.InstrumentFramework.IDeviceCapabilities)DeviceCapabilities).CapabilitiesForSource(SourceIdInfo);
+            SourceCapabilities = (ISourceCapabilities)DeviceCapabilities.CapabilitiesForSource(SourceIdInfo);
 
             // All four range attributes share RangesToFilterOut, so it must be created before
             // them.
@@ -258,7 +258,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
                 Constants.DoubleValueFormatterForAmperage.Duplicate());
 
             // Every MergedChannels value is offered, with its enum name as display text.
-            var mergedChannelsInformation = (IDictionary<MergedChannels, string>)Enum.GetValues(typeof(MergedChannels)).Cast<MergedChannels>().ToDictionary(x => x, x => x.ToString());
+            var mergedChannelsInformation = Enum.GetValues(typeof(MergedChannels)).Cast<MergedChannels>().ToDictionary(x => x, x => x.ToString());
 
             MergedChannels = AttributeFactory.CreateEnumAttribute(
                 AttributeAccessBehavior.MonitorModeReadOnly,
@@ -610,7 +610,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
                     return false;
                 }
 
-                var capability = (ISourceCapabilities)((global::NationalInstruments.InstrumentFramework.IDeviceCapabilities)DeviceCapabilities).CapabilitiesForSource(SourceIdInfo);
+                var capability = (ISourceCapabilities)DeviceCapabilities.CapabilitiesForSource(SourceIdInfo);
                 return capability.IsSourceInUse;
             }
         }

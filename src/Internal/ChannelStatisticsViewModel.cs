@@ -109,7 +109,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
                 statisticsViewModel.UnregisterAttributeActionLists();
             }
 
-            ((IViewModelAttributeActionAggregator)_instrumentViewModel).RemoveAttributeActionList(_attributeActionList);
+            _instrumentViewModel.RemoveAttributeActionList(_attributeActionList);
         }
 
         #endregion
@@ -129,7 +129,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
                 _attributeActionList.Add(statisticsViewModel.Enabled, displayedStatisticsChanged);
             }
 
-            ((IViewModelAttributeActionAggregator)_instrumentViewModel).AddAttributeActionList(_attributeActionList);
+            _instrumentViewModel.AddAttributeActionList(_attributeActionList);
         }
 
         /// <summary>

@@ -21,7 +21,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             GlobalChannelsStatusViewModel = new GlobalChannelsStatusViewModel((InstrumentViewModel)instrumentViewModel);
             ChannelsViewOptionsViewModel = new ChannelsViewOptionsViewModel(instrumentViewModel, channelsViewOptions);
             HardwareSynchronizationViewModel = new HardwareSynchronizationViewModel((InstrumentViewModel)instrumentViewModel);
-            PinSelectionHeaderViewModel = new PinSelectionHeaderViewModel((BaseInstrumentPanelsInstrumentViewModel)(InstrumentViewModel)instrumentViewModel);
+            PinSelectionHeaderViewModel = new PinSelectionHeaderViewModel((InstrumentViewModel)instrumentViewModel);
             // Registration happens last so the action list sees the already assigned mode
             // attribute and child view models.
             RegisterAttributeActionLists(instrumentViewModel);
@@ -68,7 +68,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
                 _smuMode,
                 PropertyName.Of(() => ShowViewOptions),
                 PropertyName.Of(() => SupportsPinSelection));
-            ((IViewModelAttributeActionAggregator)instrumentViewModel).AddAttributeActionList(channelsHeaderViewModelAttributeActionList);
+            instrumentViewModel.AddAttributeActionList(channelsHeaderViewModelAttributeActionList);
         }
     }
 }

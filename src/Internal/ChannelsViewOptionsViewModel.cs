@@ -78,19 +78,19 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
         {
             foreach (var attributeActionList in IsCompactView.CreateViewModelAttributeActionLists())
             {
-                ((IViewModelAttributeActionAggregator)instrumentViewModel)
+                instrumentViewModel
                     .AddAttributeActionList(attributeActionList);
             }
 
             foreach (var attributeActionList in ShowIdleChannels.CreateViewModelAttributeActionLists())
             {
-                ((IViewModelAttributeActionAggregator)instrumentViewModel)
+                instrumentViewModel
                     .AddAttributeActionList(attributeActionList);
             }
 
             foreach (var attributeActionList in ShowPowerCalculation.CreateViewModelAttributeActionLists())
             {
-                ((IViewModelAttributeActionAggregator)instrumentViewModel)
+                instrumentViewModel
                     .AddAttributeActionList(attributeActionList);
             }
         }

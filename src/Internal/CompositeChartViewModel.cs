@@ -69,7 +69,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
         /// </summary>
         public bool CanTogglePlotVisibilityForMeasurement(SourceAndSampleMeasurementConfiguration measurement)
         {
-            return ChartViewModels.Cast<IChartViewModel>().Any(chartViewModel => chartViewModel.DoesMeasurementTypeMatchAxisLabel(measurement.BaseMeasurementTypeWithUnits)) || ChartViewModels.Count < 3;
+            return ChartViewModels.Any(chartViewModel => chartViewModel.DoesMeasurementTypeMatchAxisLabel(measurement.BaseMeasurementTypeWithUnits)) || ChartViewModels.Count < 3;
         }
 
         private void RemoveMeasurementFromChartViewModel(SourceAndSampleChannel channel, SourceAndSampleMeasurementConfiguration measurement)

@@ -79,7 +79,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             driverOperations.ConfigureVoltageLevelRange(source, _sourceAndSampleChannel.SourceCapabilities.VoltageLevelRangeDefault.Maximum);
             driverOperations.ConfigureOperatingMode(source, OperatingMode.ConstantCurrent);
 
-            ((IAttribute)_sourceAndSampleChannel.OutputEnabled).HelpSource.UpdateIdentifier("Vps.Channel.OutputEnabled");
+            _sourceAndSampleChannel.OutputEnabled.HelpSource.UpdateIdentifier("Vps.Channel.OutputEnabled");
             driverOperations.ConfigureVoltageLimitAutorange(source, _sourceAndSampleChannel.VoltageLimitAutorange.CurrentValue);
             // A fixed voltage limit range is written only when autorange is off. Otherwise the
             // driver would be given a range while it picks one itself.
@@ -172,7 +172,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             {
                 driverOperations.ConfigureLcrCableLength(source, _sourceAndSampleChannel.LcrConfiguration.LcrCompensation.CableType.CurrentValue);
             }
-            ((IAttribute)_sourceAndSampleChannel.SourceDelay).UpdateReadWriteAccess();
+            _sourceAndSampleChannel.SourceDelay.UpdateReadWriteAccess();
             OperatingModeUtility.UpdateSourceDelayAttribute(_sourceAndSampleChannel, true);
         }
 
@@ -237,7 +237,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             
             batchedAttributeSetter.AddAction(() =>
             {
-                ((IAttribute)_sourceAndSampleChannel.OutputEnabled).HelpSource.UpdateIdentifier("Vps.Channel.OutputEnabled");
+                _sourceAndSampleChannel.OutputEnabled.HelpSource.UpdateIdentifier("Vps.Channel.OutputEnabled");
                 _sourceAndSampleChannel.AmperageLevel.CurrentValue =
                     setpoint;
                 _sourceAndSampleChannel.AmperageLevelAutorange.CurrentValue = isLevelAutoranged;

@@ -289,7 +289,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
         {
             var ranges = Channel.GetSupportedRanges(sourceCapabilities.VoltageLevelRanges.Cast<Range>(), false, GangingConfiguration.X1).ToList();
             var selectedSourceRange = _sourceAndSampleChannel.VoltageLevelAutorange.CurrentValue
-                ? _sourceAndSampleChannel.CreateAutorange(ranges) as IRange
+                ? _sourceAndSampleChannel.CreateAutorange(ranges)
                 : _sourceAndSampleChannel.GetSelectedRangeForAttribute(ranges, _sourceAndSampleChannel.VoltageLevelRange);
 
             VoltageLevelSoftwareLimitAttributes.UpdateSoftwareLimitsBasedOnOverranging(ranges, _sourceAndSampleChannel.EnableOverranging.CurrentValue);

@@ -100,7 +100,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
         {
             foreach (var viewModelAttributeActionList in _attributeActionLists)
             {
-                ((IViewModelAttributeActionAggregator)_instrumentViewModel).RemoveAttributeActionList(viewModelAttributeActionList);
+                _instrumentViewModel.RemoveAttributeActionList(viewModelAttributeActionList);
             }
         }
 
@@ -111,11 +111,11 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             _attributeActionLists.Add(plotVisibleActionList);
             // Also registers the lists PlotVisible itself provides, so they are added and removed
             // together with this item's list.
-            _attributeActionLists.AddRange(((IViewModelAttributeActionListProvider)PlotVisible).CreateViewModelAttributeActionLists());
+            _attributeActionLists.AddRange(PlotVisible.CreateViewModelAttributeActionLists());
 
             foreach (var viewModelAttributeActionList in _attributeActionLists)
             {
-                ((IViewModelAttributeActionAggregator)_instrumentViewModel).AddAttributeActionList(viewModelAttributeActionList);
+                _instrumentViewModel.AddAttributeActionList(viewModelAttributeActionList);
             }
         }
 

@@ -408,7 +408,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
                 ? PulseAmperageLevelSoftwareLimitAttributes.GetRangeForSetpointAttribute((Range)currentAppliedRangeForLevel, _sourceAndSampleChannel.EnableOverranging.CurrentValue)
                 : currentAppliedRangeForLevel;
 
-            _sourceAndSampleChannel.UpdateSetpointBasedOnRange((DoubleCoercibleAttribute)PulseAmperageLevel,
+            _sourceAndSampleChannel.UpdateSetpointBasedOnRange(PulseAmperageLevel,
                 setpointAttributeUnderlyingRange, PulseAmperageLevelSoftwareLimitAttributes.SoftwareLimitsEnabled.CurrentValue, supportedRanges);
         }
 
@@ -424,7 +424,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
                 ? PulseBiasAmperageLevelSoftwareLimitAttributes.GetRangeForSetpointAttribute((Range)currentAppliedRangeForLevel, _sourceAndSampleChannel.EnableOverranging.CurrentValue)
                 : currentAppliedRangeForLevel;
 
-            _sourceAndSampleChannel.UpdateSetpointBasedOnRange((DoubleCoercibleAttribute)PulseBiasAmperageLevel,
+            _sourceAndSampleChannel.UpdateSetpointBasedOnRange(PulseBiasAmperageLevel,
                 setpointAttributeUnderlyingRange, PulseBiasAmperageLevelSoftwareLimitAttributes.SoftwareLimitsEnabled.CurrentValue, supportedRanges);
         }
 

@@ -435,9 +435,8 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
                 rangeForPulseVoltageLevel = selectedRange;
             }
 
-            // The cast throws if PulseVoltageLevel is not a DoubleCoercibleAttribute.
             _sourceAndSampleChannel.UpdateSetpointBasedOnRange(
-                (DoubleCoercibleAttribute)PulseVoltageLevel,
+                PulseVoltageLevel,
                 rangeForPulseVoltageLevel,
                 PulseVoltageLevelSoftwareLimitAttributes.SoftwareLimitsEnabled.CurrentValue,
                 voltageLevelRanges);
@@ -471,7 +470,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             }
 
             _sourceAndSampleChannel.UpdateSetpointBasedOnRange(
-                (DoubleCoercibleAttribute)PulseBiasVoltageLevel,
+                PulseBiasVoltageLevel,
                 rangeForPulseBiasVoltageLevel,
                 PulseBiasVoltageLevelSoftwareLimitAttributes.SoftwareLimitsEnabled.CurrentValue,
                 voltageLevelRanges);

@@ -106,13 +106,11 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
 
         private void RegisterAttributeActionLists()
         {
-            // Each attribute must implement IViewModelAttributeActionListProvider, or the cast
-            // throws.
-            _viewModelAttributeActionLists.AddRange(((IViewModelAttributeActionListProvider)SetPointLevelViewModelAttribute).CreateViewModelAttributeActionLists());
+            _viewModelAttributeActionLists.AddRange(SetPointLevelViewModelAttribute.CreateViewModelAttributeActionLists());
 
-            _viewModelAttributeActionLists.AddRange(((IViewModelAttributeActionListProvider)SoftwareLimitLowViewModelAttribute).CreateViewModelAttributeActionLists());
-            _viewModelAttributeActionLists.AddRange(((IViewModelAttributeActionListProvider)SoftwareLimitHighViewModelAttribute).CreateViewModelAttributeActionLists());
-            _viewModelAttributeActionLists.AddRange(((IViewModelAttributeActionListProvider)IsSoftwareLimitEnabledViewModelAttribute).CreateViewModelAttributeActionLists());
+            _viewModelAttributeActionLists.AddRange(SoftwareLimitLowViewModelAttribute.CreateViewModelAttributeActionLists());
+            _viewModelAttributeActionLists.AddRange(SoftwareLimitHighViewModelAttribute.CreateViewModelAttributeActionLists());
+            _viewModelAttributeActionLists.AddRange(IsSoftwareLimitEnabledViewModelAttribute.CreateViewModelAttributeActionLists());
 
             var viewModelAttributeActionList = AttributeActionListFactory.CreateViewModelAttributeActionList(NotifyPropertyChanged);
             // Only a monitor mode change re-raises IsVisibleSotwareLimits; a debug status change

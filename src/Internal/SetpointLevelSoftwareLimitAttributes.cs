@@ -40,8 +40,8 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             // place no restriction inside that range.
             if (monitorMode.IsControlMode(debugStatus))
             {
-                ((DoubleCoercibleAttribute)SoftwareLimitLow).UpdateRangeAndValue(softwareLimitMinimum, softwareLimitMinimum, softwareLimitMaximum, SoftwareLimitLow.Units.Duplicate());
-                ((DoubleCoercibleAttribute)SoftwareLimitHigh).UpdateRangeAndValue(softwareLimitMaximum, softwareLimitMinimum, softwareLimitMaximum, SoftwareLimitHigh.Units.Duplicate());
+                SoftwareLimitLow.UpdateRangeAndValue(softwareLimitMinimum, softwareLimitMinimum, softwareLimitMaximum, SoftwareLimitLow.Units.Duplicate());
+                SoftwareLimitHigh.UpdateRangeAndValue(softwareLimitMaximum, softwareLimitMinimum, softwareLimitMaximum, SoftwareLimitHigh.Units.Duplicate());
             }
         }
 
