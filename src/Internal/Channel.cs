@@ -286,7 +286,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
                 new HelpSource("Vps.Channel.DisplayColor"),
                 PlotColor.CurrentValue);
             // A new channel plots with a 3-pixel line.
-            PlotThickness.CurrentValue = Convert.ToInt32(3);
+            PlotThickness.CurrentValue = Constants.DefaultPlotThickness;
 
             TransientResponseConfiguration = new TransientResponseConfiguration(SourceIdInfo, DeviceCapabilities, UpdateBehaviorBasedOnChannelType, channelFunction);
 

@@ -69,7 +69,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
         /// </summary>
         public bool CanTogglePlotVisibilityForMeasurement(SourceAndSampleMeasurementConfiguration measurement)
         {
-            return ChartViewModels.Any(chartViewModel => chartViewModel.DoesMeasurementTypeMatchAxisLabel(measurement.BaseMeasurementTypeWithUnits)) || ChartViewModels.Count < 3;
+            return ChartViewModels.Any(chartViewModel => chartViewModel.DoesMeasurementTypeMatchAxisLabel(measurement.BaseMeasurementTypeWithUnits)) || ChartViewModels.Count < MaxCharts;
         }
 
         private void RemoveMeasurementFromChartViewModel(SourceAndSampleChannel channel, SourceAndSampleMeasurementConfiguration measurement)
@@ -234,8 +234,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
         }
 
         /// <summary>
-        /// Upper bound on charts; also used as the literal 3 in
-        /// CanTogglePlotVisibilityForMeasurement.
+        /// Upper bound on charts.
         /// </summary>
         private const int MaxCharts = 3;
 

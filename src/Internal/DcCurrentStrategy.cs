@@ -220,7 +220,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
                 // The on-threshold range is bounded to 0 through the voltage limit range before
                 // the queried value is applied. For example, with a 10 V range, a queried value of
                 // up to 10 V fits.
-                _sourceAndSampleChannel.ConductionVoltageOnThreshold.UpdateRange(0,
+                _sourceAndSampleChannel.ConductionVoltageOnThreshold.UpdateRange(Constants.MinimumConductionVoltageOnThreshold,
                     _sourceAndSampleChannel.VoltageLimitRange.CurrentValue,
                     _sourceAndSampleChannel.ConductionVoltageOnThreshold.Units);
 

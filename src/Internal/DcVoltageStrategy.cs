@@ -206,7 +206,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             {
                 // The on-threshold range is bounded by the voltage level before the threshold is
                 // read back, matching MaximumConductionVoltageOnThreshold.
-                _sourceAndSampleChannel.ConductionVoltageOnThreshold.UpdateRange(0.0, _sourceAndSampleChannel.VoltageLevel.CurrentValue, _sourceAndSampleChannel.ConductionVoltageOnThreshold.Units);
+                _sourceAndSampleChannel.ConductionVoltageOnThreshold.UpdateRange(Constants.MinimumConductionVoltageOnThreshold, _sourceAndSampleChannel.VoltageLevel.CurrentValue, _sourceAndSampleChannel.ConductionVoltageOnThreshold.Units);
                 driverOperations.QueryConductionVoltageOnThreshold(source, out conductionVoltageOnThreshold);
                 driverOperations.QueryConductionVoltageOffThreshold(source, out conductionVoltageOffThreshold);
                 driverOperations.QueryConductionVoltageMode(source, out conductionVoltageMode);

@@ -1086,7 +1086,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
                 new HelpSource("Vps.SourceAndSampleChannel.PulseOnTime"),
                 deviceCapabilities.PulseOnTimeRange(sourceIdInfo).Minimum,
                 deviceCapabilities.PulseOnTimeRange(sourceIdInfo).Maximum,
-                0.05,
+                Constants.DefaultPulseOnTimeInSeconds,
                 valueFormatter);
         }
 
@@ -1102,7 +1102,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
                 new HelpSource("Vps.SourceAndSampleChannel.PulseOffTime"),
                 deviceCapabilities.PulseOffTimeRange(sourceIdInfo).Minimum,
                 deviceCapabilities.PulseOffTimeRange(sourceIdInfo).Maximum,
-                0.05,
+                Constants.DefaultPulseOffTimeInSeconds,
                 valueFormatter);
         }
 
@@ -1117,7 +1117,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
                 AttributeAccessBehavior.MonitorModeReadOnly,
                 UpdateBehavior.Interactive,
                 new HelpSource("Vps.SourceAndSampleChannel.ConductionVoltageOnThreshold"),
-                0, //min
+                Constants.MinimumConductionVoltageOnThreshold, //min
                 maximum,
                 0.15,
                 valueFormatter);

@@ -210,14 +210,14 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
                 case MeasurementType.SmuVoltage:
                 case MeasurementType.SmuCurrent:
                     formattingMode = DoubleFormattingMode.UseSignificantDigits;
-                    precision = 6;
+                    precision = Constants.NumberOfDigitsForReadbackValues;
                     updateBehavior = UpdateBehavior.Synchronous;
                     break;
                 // All other readbacks use 8 digits in fixed-point format and update only as part
                 // of the activity.
                 default:
                     formattingMode = DoubleFormattingMode.UseFixedPointFormat;
-                    precision = 8;
+                    precision = Constants.NumberOfDigitsForLcrMeasurementReadbacks;
                     updateBehavior = UpdateBehavior.SynchronousActivity; // only include in the activity
                     break;
             }

@@ -96,7 +96,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
 
         public static double[] GetDefaultValuesForVoltageList()
         {
-            var list = new double[3];
+            var list = new double[DefaultStepCount];
             for (int i = 0; i < list.Length; i++)
             {
                 // Defaults to 1, 2, 3 volts.
@@ -108,7 +108,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
 
         public static double[] GetDefaultValuesForAmperageList()
         {
-            var list = new double[3];
+            var list = new double[DefaultStepCount];
             for (int i = 0; i < list.Length; i++)
             {
                 // Defaults to 0.001, 0.002, 0.003 amps.
@@ -127,7 +127,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             var minimum = sourceDelayAttribute.Minimum;
             // With DisableOutput at the end the shortest step counts as at most 0.001. Min()
             // throws on an empty list, so the list must hold at least one step.
-            var minimumDeltaTime = endBehavior == SequenceEndBehavior.DisableOutput ? Math.Min(0.001, durationList.CurrentValue.Min()) : durationList.CurrentValue.Min();
+            var minimumDeltaTime = endBehavior == SequenceEndBehavior.DisableOutput ? Math.Min(Constants.SequenceEndStepDuration, durationList.CurrentValue.Min()) : durationList.CurrentValue.Min();
             // Clamped to 0 so a step at or near the list minimum never gives a negative maximum.
             var maximum = Math.Max(0, minimumDeltaTime - (durationList.Minimum + DoubleTolerance));
             var units = sourceDelayAttribute.Units;
@@ -138,7 +138,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
         {
             // Only standalone mode asks the device for its maximum; otherwise the maximum is fixed
             // at 167.
-            var sourceDelayMaximum = (isStandaloneMode) ? channel.DeviceCapabilities.SourceDelayRangeForSource(channel.SourceIdInfo).Maximum : 167;
+            var sourceDelayMaximum = (isStandaloneMode) ? channel.DeviceCapabilities.SourceDelayRangeForSource(channel.SourceIdInfo).Maximum : Constants.MaximumValueForSourceDelayInDebugModeInSeconds;
 
             channel.SourceDelay.UpdateRange(channel.SourceDelay.Minimum, sourceDelayMaximum, channel.SourceDelay.Units);
         }
