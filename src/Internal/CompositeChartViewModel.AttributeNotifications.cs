@@ -24,9 +24,8 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
 
             foreach (var measurement in channel.AllMeasurements)
             {
-                var channelMeasurement = measurement;
-                attributeActionList.Add(channelMeasurement.Enabled, () => UpdatePlotsAndChartViewModelsForMeasurement(channel, channelMeasurement));
-                attributeActionList.Add(channelMeasurement.IsPlotVisible, () => UpdatePlotsAndChartViewModelsForMeasurement(channel, channelMeasurement));
+                attributeActionList.Add(measurement.Enabled, () => UpdatePlotsAndChartViewModelsForMeasurement(channel, measurement));
+                attributeActionList.Add(measurement.IsPlotVisible, () => UpdatePlotsAndChartViewModelsForMeasurement(channel, measurement));
             }
 
             return attributeActionList;

@@ -42,13 +42,13 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             var enabledChannels = instrumentMemento.EnabledChannels.ToList();
             
             var availableTerminals = _terminalsInformation.GetAvailableTerminals();
-            var sourceAndSampleDcModeChannels = instrumentMemento.GetChannelsCompatibleForHardwareStartSynchronization().ToList();
-            var exportingTerminals = _terminalsInformation.GetTerminalsForDevices(sourceAndSampleDcModeChannels.Select(channel => channel.Source.CurrentValue.GetDeviceNameFromChannelSource()).Distinct());
+            var compatibleChannels = instrumentMemento.GetChannelsCompatibleForHardwareStartSynchronization().ToList();
+            var exportingTerminals = _terminalsInformation.GetTerminalsForDevices(compatibleChannels.Select(channel => channel.Source.CurrentValue.GetDeviceNameFromChannelSource()).Distinct());
             
             // Terminals not owned by a device of a compatible channel are offered for importing.
             var importingTerminals = availableTerminals.Except(exportingTerminals).ToList();
 
-            foreach (var channel in sourceAndSampleDcModeChannels)
+            foreach (var channel in compatibleChannels)
             {
                 // Terminal choices must be updated before a strategy is chosen and run, because
                 // those steps read each channel's trigger configuration.

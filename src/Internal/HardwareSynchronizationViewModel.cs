@@ -74,22 +74,22 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
                 // AutoSynchronizedChannels holds channel names joined by the tooltip delimiter.
                 // Empty pieces from leading, trailing or doubled delimiters are dropped, so an
                 // empty value gives an empty tooltip.
-                var aliases = _instrumentViewModel.InstrumentMemento.HardwareSynchronizationInformation.AutoSynchronizedChannels.CurrentValue.Split(
+                var channelNames = _instrumentViewModel.InstrumentMemento.HardwareSynchronizationInformation.AutoSynchronizedChannels.CurrentValue.Split(
                         Constants.DelimiterForSynchronizedChannelsToolTip.ToCharArray())
                     .Where(name => 0 != string.Compare(name, string.Empty, System.StringComparison.Ordinal));
 
-                var channelsNames = new List<string>();
-                foreach (string channelName in aliases)
+                var channelAliases = new List<string>();
+                foreach (string channelName in channelNames)
                 {
                     // Single throws if a listed name matches no channel or more than one, so every
                     // name in the list must be unique and present.
                     IChannel channel =
                         _instrumentViewModel.InstrumentMemento.Channels.Single(ch => ch.Name.CurrentValue == channelName);
-                    channelsNames.Add(channel.Alias.CurrentValue);
+                    channelAliases.Add(channel.Alias.CurrentValue);
                 }
 
                 // Each alias is shown on its own line, in the order the names were stored.
-                return string.Join(System.Environment.NewLine, channelsNames);
+                return string.Join(System.Environment.NewLine, channelAliases);
             }
         }
 

@@ -205,8 +205,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             _compositeAxisConfigurationObserver.AddObserver(axisConfigurationObserver);
             // New observers get the current charting configurations followed by the sweep
             // configurations.
-            IEnumerable<AxisConfiguration> result = Memento.ChartingAxisConfigurations.Concat(Memento.SweepAxisConfigurations);
-            return result;
+            return Memento.ChartingAxisConfigurations.Concat(Memento.SweepAxisConfigurations);
         }
 
         /// <inheritdoc />

@@ -76,8 +76,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
         {
             get
             {
-                var activeSmuModeView = InstrumentMemento.SmuMode.CurrentValue;
-                return GetActiveSmuModeView(activeSmuModeView);
+                return GetActiveSmuModeView(InstrumentMemento.SmuMode.CurrentValue);
             }
         }
 

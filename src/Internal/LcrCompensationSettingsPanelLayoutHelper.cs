@@ -120,7 +120,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             IEnumViewModelAttribute openShortLoadDataSourceViewModelAttribute = lcrCompensation.OpenShortLoadCompensationDataSource.CreateReadOnlyEnumViewModelAttribute(builder.AttributeUpdater, builder.Parent, Strings.DataSource);
             // Holds the measured values shown under "Measurement Values". The order added here is
             // the display order.
-            List<IDoubleViewModelAttribute> voltageAndFrequencyViewModelAttributes = new List<IDoubleViewModelAttribute>();
+            List<IDoubleViewModelAttribute> measurementValueViewModelAttributes = new List<IDoubleViewModelAttribute>();
             // Queue order is the order in which the perform button receives the steps. Open, short
             // and load enqueue a single step each.
             Queue<LcrCompensationStep> compensationSteps = new Queue<LcrCompensationStep>();
@@ -145,7 +145,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
                     helpIdentifier = "Vps.LcrCompensation.OpenCompensationPerform";
                     ViewModelAttributeListCreatorDelegate performOpenCompensationCreator = _lcrCompensationButtonsViewModel.ViewModelAttributeListCreatorDelegateForCompensationType(CableCompensationProcedureType.Open);
                     compensationSteps.Enqueue(new LcrCompensationStep(CableCompensationProcedureType.Open, performOpenCompensation, compensationLastPerformedViewModelAttribute, performOpenCompensationCreator));
-                    voltageAndFrequencyViewModelAttributes.AddRange(new IDoubleViewModelAttribute[]
+                    measurementValueViewModelAttributes.AddRange(new IDoubleViewModelAttribute[]
                     {
                         lcrCompensation.LcrOpenCompensationParallelCapacitance.CreateReadOnlyDoubleViewModelAttribute(builder.AttributeUpdater, builder.Parent, Strings.LcrOpenCompensationParallelCapacitance),
                         lcrCompensation.LcrOpenCompensationParallelConductance.CreateReadOnlyDoubleViewModelAttribute(builder.AttributeUpdater, builder.Parent, Strings.LcrOpenCompensationParallelConductance)
@@ -163,7 +163,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
                     helpIdentifier = "Vps.LcrCompensation.ShortCompensationPerform";
                     ViewModelAttributeListCreatorDelegate performShortCompensationCreator = _lcrCompensationButtonsViewModel.ViewModelAttributeListCreatorDelegateForCompensationType(CableCompensationProcedureType.Short);
                     compensationSteps.Enqueue(new LcrCompensationStep(CableCompensationProcedureType.Short, performShortCompensation, compensationLastPerformedViewModelAttribute, performShortCompensationCreator));
-                    voltageAndFrequencyViewModelAttributes.AddRange(new IDoubleViewModelAttribute[] { 
+                    measurementValueViewModelAttributes.AddRange(new IDoubleViewModelAttribute[] { 
                         lcrCompensation.LcrShortCompensationSeriesInductance.CreateReadOnlyDoubleViewModelAttribute(builder.AttributeUpdater, builder.Parent, Strings.LcrShortCompensationSeriesInductance),
                         lcrCompensation.LcrShortCompensationSeriesResistance.CreateReadOnlyDoubleViewModelAttribute(builder.AttributeUpdater, builder.Parent, Strings.LcrShortCompensationSeriesResistance)
                     });
@@ -180,14 +180,14 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
                     helpIdentifier = "Vps.LcrCompensation.LoadCompensationPerform";
                     ViewModelAttributeListCreatorDelegate performLoadCompensationCreator = _lcrCompensationButtonsViewModel.ViewModelAttributeListCreatorDelegateForCompensationType(CableCompensationProcedureType.Load);
                     compensationSteps.Enqueue(new LcrCompensationStep(CableCompensationProcedureType.Load, performLoadCompensation, compensationLastPerformedViewModelAttribute, performLoadCompensationCreator));
-                    voltageAndFrequencyViewModelAttributes.AddRange(new IDoubleViewModelAttribute[] {
+                    measurementValueViewModelAttributes.AddRange(new IDoubleViewModelAttribute[] {
                         lcrCompensation.LcrLoadCompensationParallelCapacitance.CreateReadOnlyDoubleViewModelAttribute(builder.AttributeUpdater, builder.Parent, Strings.LcrLoadCompensationParallelCapacitance),
                         lcrCompensation.LcrLoadCompensationDissipationFactor.CreateReadOnlyDoubleViewModelAttribute(builder.AttributeUpdater, builder.Parent, Strings.LcrLoadCompensationDissipationFactor),
                     });
                     shortHelpString = "Vps.LcrCompensation.LoadCompensationNotAvailable";
                     longHelpString = "Vps.LcrCompensation.LoadCompensationEnabled";
                     break;
-                // Custom has no measured values, so voltageAndFrequencyViewModelAttributes stays
+                // Custom has no measured values, so measurementValueViewModelAttributes stays
                 // empty and no value rows are added. Its step queue is replaced with a two-step
                 // queue, open then short, and it reads its own data source rather than the shared
                 // open/short/load one.
@@ -198,11 +198,11 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
                     dataSourceViewModelAttribute = lcrCompensation.CustomCableCompensationDataSource.CreateReadOnlyEnumViewModelAttribute(builder.AttributeUpdater, builder.Parent, Strings.DataSource);
                     groupHeader = Strings.CustomCableCompensation;
                     helpIdentifier = "Vps.LcrCompensation.CustomCompensationPerform";
-                    ViewModelAttributeListCreatorDelegate performCustomOpenCompensation = _lcrCompensationButtonsViewModel.ViewModelAttributeListCreatorDelegateForCompensationType(CableCompensationProcedureType.OpenCustom);
-                    ViewModelAttributeListCreatorDelegate performCustomShortCompensation = _lcrCompensationButtonsViewModel.ViewModelAttributeListCreatorDelegateForCompensationType(CableCompensationProcedureType.ShortCustom);
+                    ViewModelAttributeListCreatorDelegate performCustomOpenCompensationCreator = _lcrCompensationButtonsViewModel.ViewModelAttributeListCreatorDelegateForCompensationType(CableCompensationProcedureType.OpenCustom);
+                    ViewModelAttributeListCreatorDelegate performCustomShortCompensationCreator = _lcrCompensationButtonsViewModel.ViewModelAttributeListCreatorDelegateForCompensationType(CableCompensationProcedureType.ShortCustom);
                     // This replaces the empty queue created above. The perform button then runs
                     // both custom steps in queue order.
-                    compensationSteps = CreateCompensationStepsForCustomCable(builder, lcrCompensation, performCustomOpenCompensation, performCustomShortCompensation);
+                    compensationSteps = CreateCompensationStepsForCustomCable(builder, lcrCompensation, performCustomOpenCompensationCreator, performCustomShortCompensationCreator);
                     shortHelpString = "Vps.LcrCompensation.ShortCustomCompensationNotAvailable";
                     longHelpString = "Vps.LcrCompensation.ShortCustomCompensationEnabled";
                     break;
@@ -252,9 +252,9 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
                     {
                         builder.AddCustomItem(CreateCompensationMeasurementValuesLabel()); // The "Measurement Values" group label is only used for compensation types besides Custom
                     }
-                    foreach (IDoubleViewModelAttribute voltageAndFrequencyViewModelAttribute in voltageAndFrequencyViewModelAttributes)
+                    foreach (IDoubleViewModelAttribute measurementValueViewModelAttribute in measurementValueViewModelAttributes)
                     {
-                        builder.AddItem(voltageAndFrequencyViewModelAttribute);
+                        builder.AddItem(measurementValueViewModelAttribute);
                     }
                     // In non-popup mode the button width comes from TierTwoControlWidth. The popup
                     // branch uses TierTwoPopupControlWidth instead, so each layout keeps its own
@@ -295,9 +295,9 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
                 {
                     builder.AddCustomItem(CreateCompensationMeasurementValuesLabel()); // The "Measurement Values" group label is only used for compensation types besides Custom
                 }
-                foreach (IDoubleViewModelAttribute voltageAndFrequencyViewModelAttribute in voltageAndFrequencyViewModelAttributes)
+                foreach (IDoubleViewModelAttribute measurementValueViewModelAttribute in measurementValueViewModelAttributes)
                 {
-                    builder.AddItem(voltageAndFrequencyViewModelAttribute);
+                    builder.AddItem(measurementValueViewModelAttribute);
                 }
                 builder.AddCustomItem(new CustomVisualFactory(() => _lcrCompensationButtonsViewModel.CreatePerformCableCompensationButton(compensationSteps, compensationErrorViewModelAttribute, helpIdentifier, shouldBeFullWidth: true,
                                                                                                                                                        (double)InstrumentPanelsResources.Instance["TierTwoPopupControlWidth"], deviceIsSimulated)),

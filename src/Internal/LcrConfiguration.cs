@@ -315,10 +315,10 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
         /// </summary>
         public double[] CalculateImpedanceRangesForFrequencySweep(IDriverOperations driverOperations, string sourceName)
         {
-            double lowerFrequencyRangeMinimum = 10000;
+            double lowerFrequencyRangeMaximum = 10000;
             var sequenceData = LcrSweepSequenceCache.CachedSequenceData.CurrentValue;
             var impedanceRanges = sequenceData.Select(x => GetImpedance(x)).ToArray();
-            var frequenciesForMinimumAndMaximumImpedanceRanges = GetFrequenciesForMinimumAndMaximumImpedanceRanges(lowerFrequencyRangeMinimum, sequenceData, impedanceRanges);
+            var frequenciesForMinimumAndMaximumImpedanceRanges = GetFrequenciesForMinimumAndMaximumImpedanceRanges(lowerFrequencyRangeMaximum, sequenceData, impedanceRanges);
             var frequenciesToQuery = new double[]
             {
                 frequenciesForMinimumAndMaximumImpedanceRanges.minimumImpedanceRange,
@@ -328,7 +328,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             // The driver's results must come back in the same order as frequenciesToQuery:
             // minimum, lower-band maximum, upper-band maximum.
             var driverCoercedImpedanceRanges = driverOperations.QueryLcrImpedanceRangesAtStimulusFrequency(sourceName, frequenciesToQuery);
-            return CoerceImpedanceRanges(lowerFrequencyRangeMinimum, sequenceData, impedanceRanges, driverCoercedImpedanceRanges[0], driverCoercedImpedanceRanges[1], driverCoercedImpedanceRanges[2]);
+            return CoerceImpedanceRanges(lowerFrequencyRangeMaximum, sequenceData, impedanceRanges, driverCoercedImpedanceRanges[0], driverCoercedImpedanceRanges[1], driverCoercedImpedanceRanges[2]);
         }
 
         /// <summary>

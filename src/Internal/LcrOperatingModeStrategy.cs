@@ -315,69 +315,69 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             var items = new List<IAttributeDisplayInformation>();
 
             // LCR Configuration
-            var configuration = _sourceAndSampleChannel;
+            var channel = _sourceAndSampleChannel;
 
-            items.Add(AttributeDisplayInformationFactory.CreateChannelAttributeDisplayInformation(configuration.LcrConfiguration.LcrStimulusFrequency.FormattedValueWithUnits,
+            items.Add(AttributeDisplayInformationFactory.CreateChannelAttributeDisplayInformation(channel.LcrConfiguration.LcrStimulusFrequency.FormattedValueWithUnits,
                 VpsStrings.Frequency, source));
-            items.Add(AttributeDisplayInformationFactory.CreateChannelAttributeDisplayInformation(configuration.LcrConfiguration.LcrStimulusFunction.CurrentValueAsString,
+            items.Add(AttributeDisplayInformationFactory.CreateChannelAttributeDisplayInformation(channel.LcrConfiguration.LcrStimulusFunction.CurrentValueAsString,
                 VpsStrings.LcrStimulusFunction, source));
 
             // The level row follows the stimulus function and the bias row the DC bias source, as
             // in Configure; with the bias source Off no bias row is added.
-            switch (configuration.LcrConfiguration.LcrStimulusFunction.CurrentValue)
+            switch (channel.LcrConfiguration.LcrStimulusFunction.CurrentValue)
             {
                 case LcrStimulusFunction.Voltage:
-                    items.Add(AttributeDisplayInformationFactory.CreateChannelAttributeDisplayInformation(configuration.LcrConfiguration.LcrVoltageLevel.FormattedValueWithUnits,
+                    items.Add(AttributeDisplayInformationFactory.CreateChannelAttributeDisplayInformation(channel.LcrConfiguration.LcrVoltageLevel.FormattedValueWithUnits,
                         VpsStrings.Level, source));
                     break;
                 case LcrStimulusFunction.Current:
-                    items.Add(AttributeDisplayInformationFactory.CreateChannelAttributeDisplayInformation(configuration.LcrConfiguration.LcrAmperageLevel.FormattedValueWithUnits,
+                    items.Add(AttributeDisplayInformationFactory.CreateChannelAttributeDisplayInformation(channel.LcrConfiguration.LcrAmperageLevel.FormattedValueWithUnits,
                         VpsStrings.Level, source));
                     break;
             }
 
-            switch (configuration.LcrConfiguration.LcrDcBiasSource.CurrentValue)
+            switch (channel.LcrConfiguration.LcrDcBiasSource.CurrentValue)
             {
                 case LcrDcBiasSource.Voltage:
-                    items.Add(AttributeDisplayInformationFactory.CreateChannelAttributeDisplayInformation(configuration.LcrConfiguration.LcrVoltageBiasLevel.FormattedValueWithUnits,
+                    items.Add(AttributeDisplayInformationFactory.CreateChannelAttributeDisplayInformation(channel.LcrConfiguration.LcrVoltageBiasLevel.FormattedValueWithUnits,
                         VpsStrings.Bias, source));
                     break;
                 case LcrDcBiasSource.Current:
-                    items.Add(AttributeDisplayInformationFactory.CreateChannelAttributeDisplayInformation(configuration.LcrConfiguration.LcrAmperageBiasLevel.FormattedValueWithUnits,
+                    items.Add(AttributeDisplayInformationFactory.CreateChannelAttributeDisplayInformation(channel.LcrConfiguration.LcrAmperageBiasLevel.FormattedValueWithUnits,
                         VpsStrings.Bias, source));
                     break;
             }
 
-            items.Add(AttributeDisplayInformationFactory.CreateChannelAttributeDisplayInformation(configuration.LcrConfiguration.LcrAutomaticLevelControl.CurrentValueAsString,
+            items.Add(AttributeDisplayInformationFactory.CreateChannelAttributeDisplayInformation(channel.LcrConfiguration.LcrAutomaticLevelControl.CurrentValueAsString,
                 VpsStrings.AutomaticLevelControl, source));
 
-            items.Add(AttributeDisplayInformationFactory.CreateChannelAttributeDisplayInformation(configuration.LcrConfiguration.LcrDcBiasAutomaticLevelControl.CurrentValueAsString,
+            items.Add(AttributeDisplayInformationFactory.CreateChannelAttributeDisplayInformation(channel.LcrConfiguration.LcrDcBiasAutomaticLevelControl.CurrentValueAsString,
                 VpsStrings.DcBiasAutomaticLevelControl, source));
 
             // The ohm symbol in the formatted impedance range is replaced by the resource's full
             // ohm text for the exported label.
-            string impedanceRangeText = configuration.LcrConfiguration.LcrImpedanceRange.FormattedValueWithUnits.Replace("Ω", IFramework.Resources.Strings.OhmsFull);
+            string impedanceRangeText = channel.LcrConfiguration.LcrImpedanceRange.FormattedValueWithUnits.Replace("Ω", IFramework.Resources.Strings.OhmsFull);
             items.Add(AttributeDisplayInformationFactory.CreateChannelAttributeDisplayInformation(impedanceRangeText,
                 VpsStrings.ImpedanceRange, source));
 
             // The custom measurement time value is exported whichever measurement time option is
             // selected.
-            items.Add(AttributeDisplayInformationFactory.CreateChannelAttributeDisplayInformation(configuration.LcrConfiguration.LcrCustomMeasurementTime.FormattedValueWithUnits,
+            items.Add(AttributeDisplayInformationFactory.CreateChannelAttributeDisplayInformation(channel.LcrConfiguration.LcrCustomMeasurementTime.FormattedValueWithUnits,
                 VpsStrings.LcrMeasurementTime, source));
 
-            items.Add(AttributeDisplayInformationFactory.CreateChannelAttributeDisplayInformation(configuration.LcrConfiguration.LcrCompensation.CableType.CurrentValueAsString,
+            items.Add(AttributeDisplayInformationFactory.CreateChannelAttributeDisplayInformation(channel.LcrConfiguration.LcrCompensation.CableType.CurrentValueAsString,
                 VpsStrings.CableTypeLabel, source));
 
-            items.Add(AttributeDisplayInformationFactory.CreateChannelAttributeDisplayInformation(configuration.LcrConfiguration.LcrCompensation.ConfigureOpenCableCompensationEnabled.CurrentValueAsString,
+            items.Add(AttributeDisplayInformationFactory.CreateChannelAttributeDisplayInformation(channel.LcrConfiguration.LcrCompensation.ConfigureOpenCableCompensationEnabled.CurrentValueAsString,
                 VpsStrings.OpenLcrCompensationApplied, source));
 
-            items.Add(AttributeDisplayInformationFactory.CreateChannelAttributeDisplayInformation(configuration.LcrConfiguration.LcrCompensation.ConfigureShortCableCompensationEnabled.CurrentValueAsString,
+            items.Add(AttributeDisplayInformationFactory.CreateChannelAttributeDisplayInformation(channel.LcrConfiguration.LcrCompensation.ConfigureShortCableCompensationEnabled.CurrentValueAsString,
                 VpsStrings.ShortLcrCompensationApplied, source));
 
-            items.Add(AttributeDisplayInformationFactory.CreateChannelAttributeDisplayInformation(configuration.LcrConfiguration.LcrCompensation.ConfigureLoadCableCompensationEnabled.CurrentValueAsString,
+            items.Add(AttributeDisplayInformationFactory.CreateChannelAttributeDisplayInformation(channel.LcrConfiguration.LcrCompensation.ConfigureLoadCableCompensationEnabled.CurrentValueAsString,
                 VpsStrings.LoadLcrCompensationApplied, source));
 
-            items.Add(AttributeDisplayInformationFactory.CreateChannelAttributeDisplayInformation(configuration.LcrConfiguration.LcrCompensation.ConfigureShortCustomCableCompensationEnabled.CurrentValueAsString,
+            items.Add(AttributeDisplayInformationFactory.CreateChannelAttributeDisplayInformation(channel.LcrConfiguration.LcrCompensation.ConfigureShortCustomCableCompensationEnabled.CurrentValueAsString,
                 VpsStrings.CustomCableCompensationApplied, source));
 
             return items;

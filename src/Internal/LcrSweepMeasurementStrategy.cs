@@ -169,9 +169,9 @@ internal sealed class LcrSweepMeasurementStrategy : IConfigurationExchange
     {
         // Samples are cleared for every measurement, not only the enabled ones, so stale data from
         // types disabled since then does not remain.
-        foreach (var enabledMeasurement in Measurements)
+        foreach (var measurement in Measurements)
         {
-            enabledMeasurement.Samples.Clear();
+            measurement.Samples.Clear();
         }
 
         _dcCompliance.Clear();

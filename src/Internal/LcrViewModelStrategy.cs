@@ -267,14 +267,13 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
         {
             // With an Off bias source no bias field is added at all, so the row holds one item
             // fewer than with a fixed source.
-            bool isAuto = _sourceAndSampleChannel.LcrConfiguration.LcrDcBiasSource.CurrentValue == LcrDcBiasSource.Off;
-            if (!isAuto)
+            bool isOff = _sourceAndSampleChannel.LcrConfiguration.LcrDcBiasSource.CurrentValue == LcrDcBiasSource.Off;
+            if (!isOff)
             {
-                // The local is named isVoltage, but it is true when the bias source is Current,
-                // and then the amperage bias level is shown. Any other non-Off source shows the
-                // voltage bias level.
-                bool isVoltage = _sourceAndSampleChannel.LcrConfiguration.LcrDcBiasSource.CurrentValue == LcrDcBiasSource.Current;
-                var biasAttribute = (isVoltage ? _sourceAndSampleChannel.LcrConfiguration.LcrAmperageBiasLevel : _sourceAndSampleChannel.LcrConfiguration.LcrVoltageBiasLevel).CreateDoubleViewModelAttribute(
+                // A Current bias source shows the amperage bias level; any other non-Off source
+                // shows the voltage bias level.
+                bool isCurrent = _sourceAndSampleChannel.LcrConfiguration.LcrDcBiasSource.CurrentValue == LcrDcBiasSource.Current;
+                var biasAttribute = (isCurrent ? _sourceAndSampleChannel.LcrConfiguration.LcrAmperageBiasLevel : _sourceAndSampleChannel.LcrConfiguration.LcrVoltageBiasLevel).CreateDoubleViewModelAttribute(
                     builder.AttributeUpdater,
                     builder.Parent,
                     Vps.Resources.Strings.Bias,
