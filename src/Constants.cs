@@ -300,7 +300,7 @@ namespace NationalInstruments.InstrumentFramework.Vps
         /// <summary>
         /// The height of the Waveform Plot Sources toolbar, taken from the height of the Display section header.
         /// </summary>
-        public static readonly double WaveformPlotSourcesToolbarHeight = (double)((System.Windows.ResourceDictionary)InstrumentPanelsResources.Instance)["DisplaySectionHeaderHeight"];
+        public static readonly double WaveformPlotSourcesToolbarHeight = (double)InstrumentPanelsResources.Instance["DisplaySectionHeaderHeight"];
 
         /// <summary>
         /// The Ordered Hardware Events.

@@ -155,7 +155,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
                 AxisUtilities.CreateVoltageAxisConfiguration(1, Orientation.Vertical, Constants.WaveformModeRangeAdjuster),
                 AxisUtilities.CreateAmperageAxisConfiguration(2, Orientation.Vertical, Constants.WaveformModeRangeAdjuster)
             };
-            WaveformSettings = new WaveformSettings((DoubleAxisConfiguration)waveformTimeAxis);
+            WaveformSettings = new WaveformSettings(waveformTimeAxis);
 
             _attributeSources.AddRange(axisConfigurationManager.AddAttributeSourceObserver(this));
 

@@ -177,7 +177,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             // Large panels default to hardware-timed capture and other panels to software-timed
             // capture. The capture time section is shown only for hardware-timed waveform
             // acquisition.
-            InstrumentMemento.WaveformSettings.WaveformAcquisitionType.CurrentValue = ((IInstrumentPanelsInstrumentViewModel)this).PanelPresentation ==
+            InstrumentMemento.WaveformSettings.WaveformAcquisitionType.CurrentValue = PanelPresentation ==
                 NationalInstruments.InstrumentFramework.Plugins.PanelPresentation.Large
                     ? WaveformAcquisitionType.HardwareTimedMultiPoint
                     : WaveformAcquisitionType.SinglePoint;

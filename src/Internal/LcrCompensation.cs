@@ -745,15 +745,15 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             // was hidden (marked not available) can still be copied. The original availability is
             // restored afterwards, so the source object ends the call in the same state it started
             // in; only the returned copy is new.
-            var unavailable = !((IAttribute)other).Available;
-            ((IAttribute)other).MarkAvailable();
+            var unavailable = !other.Available;
+            other.MarkAvailable();
             // The clone is taken through the array interface and cast back to
             // IDoubleArrayAttribute, so the copy keeps the same formatter, help source and values
             // as the source list.
             var result = (IDoubleArrayAttribute)((IArrayAttribute<double>)other).Duplicate();
             if (unavailable)
             {
-                ((IAttribute)other).MarkNotAvailable();
+                other.MarkNotAvailable();
             }
 
             return result;

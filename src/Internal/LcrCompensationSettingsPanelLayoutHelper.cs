@@ -436,7 +436,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
         private InstrumentPanelsAuxiliaryTierTwoCommandSource CreateTierTwoCommandSourceForCompensationType(ShellToggleButton popupButton, string identifier)
         {
             // The same identifier is passed for both identifier arguments.
-            return new InstrumentPanelsAuxiliaryTierTwoCommandSource((ICommandSource)popupButton, identifier, identifier);
+            return new InstrumentPanelsAuxiliaryTierTwoCommandSource(popupButton, identifier, identifier);
         }
 
         /// <summary>

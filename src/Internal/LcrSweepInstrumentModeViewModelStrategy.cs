@@ -45,9 +45,9 @@ internal sealed class LcrSweepInstrumentModeViewModelStrategy : ISweepInstrument
                 _instrumentViewModel,
                 new List<BaseMeasurementConfiguration>
                 {
-                    (BaseMeasurementConfiguration)_sweepChannel.GetMeasurementConfiguration(
+                    _sweepChannel.GetMeasurementConfiguration(
                         MeasurementType.LcrParallelCapacitance),
-                    (BaseMeasurementConfiguration)_sweepChannel.GetMeasurementConfiguration(
+                    _sweepChannel.GetMeasurementConfiguration(
                         MeasurementType.LcrParallelResistance)
                 },
                 sweepChannel);

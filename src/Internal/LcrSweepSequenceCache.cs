@@ -82,7 +82,7 @@ internal sealed class LcrSweepSequenceCache
         other.MarkAvailable();
         // The copy is made while the source is marked available, so the copy's availability is
         // whatever Duplicate gives an available source.
-        var attribute = (IDoubleArrayAttribute)other.Duplicate();
+        var attribute = other.Duplicate();
         if (!markAvailable)
         {
             other.MarkNotAvailable();

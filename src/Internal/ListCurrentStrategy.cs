@@ -51,8 +51,8 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
 
         public ListCurrentStrategy(ListCurrentStrategy clone)
         {
-            AmperageList = (IDoubleArrayAttribute)clone.AmperageList.Duplicate();
-            DurationList = (IDoubleArrayAttribute)clone.DurationList.Duplicate();
+            AmperageList = clone.AmperageList.Duplicate();
+            DurationList = clone.DurationList.Duplicate();
             AmperageSequenceBeginBehavior = clone.AmperageSequenceBeginBehavior.Duplicate();
             AmperageSequenceEndBehavior = clone.AmperageSequenceEndBehavior.Duplicate();
             ListAmperageRange = clone.ListAmperageRange.Duplicate();

@@ -37,8 +37,8 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
         }
         public ListVoltageStrategy(ListVoltageStrategy clone)
         {
-            VoltageList = (IDoubleArrayAttribute)clone.VoltageList.Duplicate();
-            DurationList = (IDoubleArrayAttribute)clone.DurationList.Duplicate();
+            VoltageList = clone.VoltageList.Duplicate();
+            DurationList = clone.DurationList.Duplicate();
             VoltageSequenceEndBehavior = clone.VoltageSequenceEndBehavior.Duplicate();
             VoltageSequenceBeginBehavior = clone.VoltageSequenceBeginBehavior.Duplicate();
             ListVoltageRange = clone.ListVoltageRange.Duplicate();

@@ -20,7 +20,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
 
         public double PollIntervalInMilliseconds
         {
-            get { return 100.0; }
+            get { return Constants.PollIntervalForSourceAndSampleMode; }
         }
 
         public RunStopContent StopContent
@@ -277,8 +277,8 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
         /// </summary>
         public void ModifyUpdateBehaviorForAttributes(InstrumentMemento instrumentMemento)
         {
-            ((IAttribute)instrumentMemento.PowerLineFrequency).ModifyUpdateBehavior(UpdateBehavior.UpdateImmediately);
-            ((IAttribute)instrumentMemento.EnableOverranging).ModifyUpdateBehavior(UpdateBehavior.UpdateImmediately);
+            instrumentMemento.PowerLineFrequency.ModifyUpdateBehavior(UpdateBehavior.UpdateImmediately);
+            instrumentMemento.EnableOverranging.ModifyUpdateBehavior(UpdateBehavior.UpdateImmediately);
 
             foreach (var channel in instrumentMemento.Channels.OfType<SourceAndSampleChannel>())
             {

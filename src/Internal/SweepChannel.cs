@@ -165,7 +165,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
         /// <summary>
         /// Gets the capabilities of the source the channel is set to now.
         /// </summary>
-        public ISourceCapabilities CapabilitiesForCurrentSource => (ISourceCapabilities)((global::NationalInstruments.InstrumentFramework.IDeviceCapabilities)DeviceCapabilities).CapabilitiesForSource(SourceIdInfo);
+        public ISourceCapabilities CapabilitiesForCurrentSource => (ISourceCapabilities)DeviceCapabilities.CapabilitiesForSource(SourceIdInfo);
 
         /// <summary>
         /// Gets or sets a value indicating whether the last update completed for the current

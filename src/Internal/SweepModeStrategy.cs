@@ -32,9 +32,8 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             TotalMeasurementsPointsFetched = 0;
             FetchCompleted = false;
 
-            // Same start value as InitialLcrImpedanceRangeCacheIndex, so no cached impedance range
-            // is applied before the first read.
-            _lcrImpedanceRangeCacheIndex = -1;
+            // No cached impedance range is applied before the first read.
+            _lcrImpedanceRangeCacheIndex = InitialLcrImpedanceRangeCacheIndex;
         }
 
         public int TotalMeasurementsPointsFetched { get; set; }
@@ -309,7 +308,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
                 // With a cached sequence the step value is picked by points fetched so far, so
                 // each read configures and measures exactly one step.
                 var sequenceValue =
-                    (IArrayAttribute<double>)channel.LcrConfiguration.LcrSweepSequenceCache.CachedSequenceData;
+                    channel.LcrConfiguration.LcrSweepSequenceCache.CachedSequenceData;
                 // Indexing by the fetched count requires that count to stay below the cached
                 // sequence length.
                 var value = sequenceValue.CurrentValue[TotalMeasurementsPointsFetched];
@@ -350,11 +349,11 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             {
                 channel.LcrConfiguration.LcrImpedanceRange.CurrentValue = lastMeasurement.ImpedanceRange.Value;
             }
-            else if (((IArrayAttribute<double>)channel.LcrConfiguration.LcrSweepSequenceCache.CachedLcrImpedanceRanges).CurrentValue
+            else if (channel.LcrConfiguration.LcrSweepSequenceCache.CachedLcrImpedanceRanges.CurrentValue
                      .Length != 0 && _lcrImpedanceRangeCacheIndex != InitialLcrImpedanceRangeCacheIndex)
             {
                 channel.LcrConfiguration.LcrImpedanceRange.CurrentValue =
-                    ((IArrayAttribute<double>)channel.LcrConfiguration.LcrSweepSequenceCache.CachedLcrImpedanceRanges).
+                    channel.LcrConfiguration.LcrSweepSequenceCache.CachedLcrImpedanceRanges.
                     CurrentValue[_lcrImpedanceRangeCacheIndex];
             }
         }
@@ -414,7 +413,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             voltageAxisConfiguration.Label.CurrentValue = voltageAxisLabel;
         }
 
-        private const double InitialPollIntervalInMilliseconds = 40;
+        private const double InitialPollIntervalInMilliseconds = Constants.PollIntervalForSweepMode;
         private const int InitialLcrImpedanceRangeCacheIndex = -1;
         private int _lcrImpedanceRangeCacheIndex;
     }

@@ -14,7 +14,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
     internal sealed class SweepPlotLegendViewModel : BaseViewModel
     {
         private static readonly double _displayContainerHeaderPixels =
-            (double)((ResourceDictionary)InstrumentPanelsResources.Instance)["DisplaySectionHeaderHeight"];
+            (double)InstrumentPanelsResources.Instance["DisplaySectionHeaderHeight"];
 
         private static readonly double _plotLegendHeaderPixels =
             (double)VpsResources.Instance["ColumnHeaderHeight"];
