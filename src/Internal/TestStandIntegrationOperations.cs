@@ -82,9 +82,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
                 // already blocked export keeps its original message.
                 if (canExport)
                 {
-                    (bool canExportChannelGroupSessions, string errorMessage) = CheckForSourceAndSampleChannelExportExclusion();
-                    canExport = canExportChannelGroupSessions;
-                    exportErrorMessage = errorMessage;
+                    (canExport, exportErrorMessage) = CheckForSourceAndSampleChannelExportExclusion();
                 }
 
                 // Deferred query; it is re-evaluated for each session in the loop below.

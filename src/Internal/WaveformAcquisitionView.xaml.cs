@@ -40,7 +40,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             VoltageResetButton.Command = new RelayCommand(o => ResetZoom(VoltageGraph, VoltageGraphYAxis));
             AmperageResetButton.Command = new RelayCommand(o => ResetZoom(AmperageGraph, AmperageGraphYAxis));
 
-            // CR 904122 - Move context menu to instrument level
+            // The context menu is kept at instrument level.
             _instrumentContextMenuService = new ContextMenuService(contextMenuRoutedEventArgs => contextMenuProvider.GetContextMenuItems());
         }
 
@@ -99,24 +99,20 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
         {
             // The order and identifiers must match the renderers named in the XAML: cursor one is
             // 1, cursor two is 2.
-            var collections = new List<PannableItemImmutableInformation>
+            return new List<PannableItemImmutableInformation>
             {
                 GetTimeCursorRendererImmutableInformation(1, VoltageGraphCursorOneTimeCursorRenderer, _waveformAcquisitionViewModel.VoltageCursorCollectionViewModel.CursorOne.HorizontalHandle),
                 GetTimeCursorRendererImmutableInformation(2, VoltageGraphCursorTwoTimeCursorRenderer, _waveformAcquisitionViewModel.VoltageCursorCollectionViewModel.CursorTwo.HorizontalHandle),
             };
-
-            return collections;
         }
 
         private IList<PannableItemImmutableInformation> GetAmperageGraphPannableItems()
         {
-            var collections = new List<PannableItemImmutableInformation>
+            return new List<PannableItemImmutableInformation>
             {
                 GetTimeCursorRendererImmutableInformation(1, AmperageGraphCursorOneTimeCursorRenderer, _waveformAcquisitionViewModel.AmperageCursorCollectionViewModel.CursorOne.HorizontalHandle),
                 GetTimeCursorRendererImmutableInformation(2, AmperageGraphCursorTwoTimeCursorRenderer, _waveformAcquisitionViewModel.AmperageCursorCollectionViewModel.CursorTwo.HorizontalHandle),
             };
-
-            return collections;
         }
 
         private void ResetZoom(PanZoomGraph graph, NationalInstruments.Controls.AxisDouble yAxis)

@@ -468,8 +468,8 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
       private void OnRemoveWaveformPreviewChannel(WaveformPreviewChannel channel)
       {
          // The indexer throws if the channel was never registered.
-         var viewModelAttributeActionListName = _viewModelAttributeActionForPreviewChannelName[channel.AssociatedChannelName];
-         this.InstrumentViewModel.RemoveAttributeActionList(viewModelAttributeActionListName);
+         var viewModelAttributeActionList = _viewModelAttributeActionForPreviewChannelName[channel.AssociatedChannelName];
+         this.InstrumentViewModel.RemoveAttributeActionList(viewModelAttributeActionList);
          _viewModelAttributeActionForPreviewChannelName.Remove(channel.AssociatedChannelName);
       }
 
