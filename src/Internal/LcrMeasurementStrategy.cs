@@ -54,7 +54,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
                 MeasurementConfigurationFactory.CreateSourceAndSampleMeasurementConfiguration(
                     specification.MeasurementType,
                     DoubleFormattingMode.UseSignificantFigures,
-                    8,
+                    Constants.NumberOfDigitsForLcrMeasurementReadbacks,
                     specification.EnableByDefault)
                 ).ToList();
 

@@ -230,5 +230,5 @@ internal sealed class LcrSweepMeasurementStrategy : IConfigurationExchange
     /// </summary>
     private void AddMeasurementConfiguration(MeasurementType measurementType, bool enabled) =>
         _measurements[measurementType] = MeasurementConfigurationFactory.CreateSweepMeasurementConfiguration(
-            measurementType, DoubleFormattingMode.SignificantDigits, 8, enabled);
+            measurementType, DoubleFormattingMode.SignificantDigits, Constants.NumberOfDigitsForLcrMeasurementReadbacks, enabled);
 }

@@ -157,7 +157,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             if (_listModeControlViewModel is null)
             {
                 // A list holds from 1 to 10000 steps; longer imports or pastes are rejected.
-                _listModeControlViewModel = new ListControlViewModel(instrumentViewModel, maxListStepSize: 10000, minListStepSize: 1, true, NationalInstruments.InstrumentFramework.Resources.Strings.Step, NationalInstruments.InstrumentFramework.Resources.Strings.StepCount, "ListModeControl.StepCount", GetListModeControlColumnParameters())
+                _listModeControlViewModel = new ListControlViewModel(instrumentViewModel, maxListStepSize: Constants.MaximumNumberOfStepsInAdvancedSequence, minListStepSize: Constants.MinimumNumberOfStepsInAdvancedSequence, true, NationalInstruments.InstrumentFramework.Resources.Strings.Step, NationalInstruments.InstrumentFramework.Resources.Strings.StepCount, "ListModeControl.StepCount", GetListModeControlColumnParameters())
                 {
                     ImportDataFromFileDelegate = _operatingModeStrategy.ImportDataFromFile,
                     PasteFromClipBoardDelegate = _operatingModeStrategy.PasteFromClipBoard,

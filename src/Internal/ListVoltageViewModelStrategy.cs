@@ -202,8 +202,8 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             // 10000 steps.
             _listModeControlViewModel ??= new ListControlViewModel(
                 instrumentViewModel,
-                10000,
-                minListStepSize: 1,
+                Constants.MaximumNumberOfStepsInAdvancedSequence,
+                minListStepSize: Constants.MinimumNumberOfStepsInAdvancedSequence,
                 isVPSModel: true,
                 InstrumentFramework.Resources.Strings.Step,
                 InstrumentFramework.Resources.Strings.StepCount,

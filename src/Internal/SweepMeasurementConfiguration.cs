@@ -28,7 +28,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
         /// <param name="scale">Scale kind of the measurement.</param>
         public SweepMeasurementConfiguration(
             MeasurementType measurementType, MeasurementIdentificationInformation measurementIdInfo, MeasurementUnitsInformation unitsInformation, DoubleFormattingMode formattingMode, bool enabled, ScaleKind scale)
-            : this(measurementType, measurementIdInfo, unitsInformation, formattingMode, 6, enabled, scale)
+            : this(measurementType, measurementIdInfo, unitsInformation, formattingMode, Constants.NumberOfDigitsForReadbackValues, enabled, scale)
         {
         }
 

@@ -16,7 +16,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
                 double.MinValue,
                 double.MaxValue,
                 readbackValue,
-                NumericValueFormatterFactory.CreateDigitsOfPrecisionDoubleValueFormatter(units, 6));
+                NumericValueFormatterFactory.CreateDigitsOfPrecisionDoubleValueFormatter(units, Constants.NumberOfDigitsForReadbackValues));
 
             InComplianceStatus = inComplianceStatus;
         }

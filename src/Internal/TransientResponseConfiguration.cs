@@ -269,7 +269,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
         {
             var valueFormatter = NumericValueFormatterFactory.CreateSignificantDigitsDoubleValueFormatter(
                 UnitsFactory.CreateMetricUnits(Converters.Units.Hertz, new List<Converters.MetricPrefix> { Converters.MetricPrefix.Kilo, Converters.MetricPrefix.Mega, Converters.MetricPrefix.Giga }),
-                6, Converters.MetricValueFormat.Exponential);
+                Constants.NumberOfDigitsForInputValues, Converters.MetricValueFormat.Exponential);
 
             // Limits start unbounded and are narrowed later in UpdateAttributeRanges.
             VoltageGainBandwidth = AttributeFactory.CreateDoubleCoercibleAttribute(AttributeAccessBehavior.MonitorModeReadOnly, UpdateBehavior.CoercionUpdate,

@@ -190,14 +190,14 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             InstrumentMemento instrumentMemento,
             IDriverOperations driverOperations)
         {
-            var resourceName = _sourceAndSampleChannel.Source.CurrentValue;
+            var sourceName = _sourceAndSampleChannel.Source.CurrentValue;
             var operatingMode = _sourceAndSampleChannel.OperatingMode.CurrentValue;
-            driverOperations.ConfigureTriggersForWaveformFetch(resourceName, operatingMode);
+            driverOperations.ConfigureTriggersForWaveformFetch(sourceName, operatingMode);
             // The acquisition attributes must be set before the record length is sent, because
             // they compute MeasureRecordLength from the queried sample period.
             ConfigureAcquisitionAttributes(instrumentMemento, driverOperations);
             driverOperations.ConfigureMeasureRecordLength(
-                resourceName,
+                sourceName,
                 (int)MeasureRecordLength.CurrentValue);
 
             AdjustAndConfigureMeasureBuffer(driverOperations);
@@ -328,7 +328,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             // A two-sample record is committed first so the driver can report the sample period
             // before the real record length is known. The real length is configured afterwards in
             // ConfigureMeasureSettings.
-            driverOperations.ConfigureMeasureRecordLength(_sourceAndSampleChannel.Source.CurrentValue, 2);
+            driverOperations.ConfigureMeasureRecordLength(_sourceAndSampleChannel.Source.CurrentValue, Constants.DummyValueForMeasureRecordLength);
             driverOperations.CommitSession(_sourceAndSampleChannel.Source.CurrentValue);
 
             // This is only so that we know the sample period.
@@ -449,9 +449,9 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
                 // record of 2500 gives 3000. A record of 5000 still gives only 3000, so the buffer
                 // can end up smaller than the record.
                 int multiples = (int)(measureRecordLength / measureBufferSize) + 1;
-                if (multiples > 3)
+                if (multiples > Constants.MaximumValueForBufferMultiplier)
                 {
-                    multiples = 3;
+                    multiples = Constants.MaximumValueForBufferMultiplier;
                 }
 
                 measureBufferSize = multiples * measureBufferSize;

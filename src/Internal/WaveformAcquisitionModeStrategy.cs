@@ -120,12 +120,12 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             // Any enabled channel with an aperture over 0.2 s aborts the update. This runs after
             // the channels are configured, so their settings are already written when the
             // exception is thrown.
-            if (memento.EnabledChannels.Any(channel => channel.CalculateApertureTimeInSeconds() > 0.2))
+            if (memento.EnabledChannels.Any(channel => channel.CalculateApertureTimeInSeconds() > Constants.MaxApertureTimeInWaveformAcquisitionInSeconds))
             {
                 throw new InstrumentFrameworkException(
                     string.Format(
                         Strings.CaptureTimeException,
-                        0.2)
+                        Constants.MaxApertureTimeInWaveformAcquisitionInSeconds)
                     );
             }
 
@@ -467,8 +467,8 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
             if (memento.EnabledChannels.Count() > memento.WaveformSettings.ChannelLimit)
             {
                 var warningText = string.Format(global::NationalInstruments.InstrumentFramework.Resources.Strings.ChannelLimitReachedWarningMessage,
-                    3, 1.0,
-                    5);
+                    Constants.ChannelLimitForLargeCaptureTime, Constants.CaptureTimeThresholdInSeconds,
+                    Constants.ChannelLimitForSmallCaptureTime);
                 var notification = NotificationFactory.AnnounceFromWarning(string.Empty, warningText,
                     memento.NotificationCollection, (NotificationIdentifier)WarningCode.ChannelLimitReachedWarning);
                 memento.NotificationCollection.Add(notification);

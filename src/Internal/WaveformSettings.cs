@@ -13,9 +13,9 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
     {
         public const string NoWaveformSelected = "";
         private const double WaveformAcquisitionTriggerPosition = 0.0;
-        private const int MaxNumberOfWaveformAcquisitionPlots = 5;
-        private const int DefaultChannelLimit = 3;
-        private const double MinTimeForMaxChannelLimit = 1.0;
+        private const int MaxNumberOfWaveformAcquisitionPlots = Constants.MaximumNumberOfWaveformPlotSources;
+        private const int DefaultChannelLimit = Constants.ChannelLimitForLargeCaptureTime;
+        private const double MinTimeForMaxChannelLimit = Constants.CaptureTimeThresholdInSeconds;
         private const double MaximumSignalCanvasHeight = 600.0;
         private const int SignificantDigits = 5;
 
@@ -211,10 +211,10 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
                 AttributeAccessBehavior.MonitorModeReadOnly,
                 UpdateBehavior.CommitThenReadAttributeFromInstrument,
                 new HelpSource("Vps.CaptureTime"),
-                0.0001,
-                2.0,
-                0.1,
-                DoubleAttribute.GetPercentageIntervalForValue(0.1),
+                Constants.MinimumWaveformAcquisitionCaptureTimeInSeconds,
+                Constants.MaximumWaveformAcquisitionCaptureTimeInSeconds,
+                Constants.DefaultValueForCaptureTimeInSeconds,
+                DoubleAttribute.GetPercentageIntervalForValue(Constants.DefaultValueForCaptureTimeInSeconds),
                 CreateTimeValueFormatter());
         }
 
