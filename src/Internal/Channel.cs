@@ -1510,7 +1510,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
                 lexicon.ExchangeConfiguration(container, currentLexicon.AutorangeMinimumApertureTimeUnit, AutorangeMinimumApertureTimeUnit, export);
                 if (!export)
                 {
-                    // currently autorange aperture time mode deserialization is not added to all nimdcpower drivers
+                    // currently autorange aperture time mode deserialization is not added to all NI-DCPower drivers
                     // resetting the aperture time mode attribute to false if it is unable to deserialize.
                     if (!((JObject)container).IsPropertyPresent(currentLexicon.AutorangeApertureTimeMode))
                     {
@@ -1539,7 +1539,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
                 lexicon.ExchangeConfiguration(container, currentLexicon.ApertureTime, ApertureTime, export);
                 if (!export)
                 {
-                    // currently aperture time mode deserialization is not added to all nimdcpower drivers
+                    // currently aperture time mode deserialization is not added to all NI-DCPower drivers
                     // resetting the aperture time mode attribute to false if it is unable to deserialize.
                     if (!((JObject)container).IsPropertyPresent(currentLexicon.ApertureTimeMode))
                     {
