@@ -203,7 +203,7 @@ namespace NationalInstruments.InstrumentFramework.Vps.Internal
         }
 
         /// <summary>
-        /// Bias level, impedance range and load, then output enable. With an Auto bias source the
+        /// Bias level, impedance range and load, then output enable. With an Off bias source the
         /// bias item is absent, which is why the caller picks the row layout from the same source.
         /// </summary>
         private void AddOutputRowToSettingsPanel(ISettingsPanelViewModelAttributeBuilder builder)
